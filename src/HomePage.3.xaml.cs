@@ -1,0 +1,54 @@
+using System;
+using nf.Helpers;
+using Plugin.Media;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace meltetix
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class HomePage : ContentPage
+    {
+        /// <summary>
+        /// Runs on every appearance, so the RELOAD subscription is added again each time the page
+        /// shows; device data and the bell state are refreshed before permissions are checked.
+        /// </summary>
+        protected override async void OnAppearing()
+        {
+            base.OnAppearing();
+            try
+            {
+                
+                Guid? deviceId = await DeviceInformation.Get();
+                if (deviceId.HasValue)
+                {
+                    SessionManager.DeviceID = deviceId?.ToString();
+                }
+                SessionManager.DeviceInfo = Helpers.DeviceInfo.DeviceInfoString;
+                
+                // Passes the read flag as "True"/"False" text; the setter writes it back as read
+                // status and then raises a change, so the bell image is re-read.
+                _viewBinder.NotificationImageSource =
+                    PushNotificationManager.Instance.ReadList().Read.ToString();
+                DependencyService.Get<INotificationService>().ClearNotifications();
+        
+                // Any RELOAD message re-requests mission data through the binder's presenter.
+                MessagingCenter.Subscribe<string>(this, "RELOAD", (sender) =>
+                {
+                    Reload();
+                 
+                });
+                
+                await DevicePermissions.Check();
+
+            }
+            catch (Exception eee)
+            {
+                // Any failure here is only logged, so the page still shows without device data or
+                // bell state.
+                App.TrackError(eee, "OnAppearing");
+            }
+        }
+    }
+}

@@ -1,0 +1,24 @@
+namespace meltetix
+{
+    /**
+     * Function of interaction with the returns
+     */
+    public interface ITrucksInteractor
+    {
+        /**
+         * This function ask the call to the data service,
+         * if it was correct call a function if not, another,
+         * if error not generable show error message
+         */
+        void LoadTrucks();
+
+        /**
+         * Function to query to Telespazio the position of the vehicle
+         * if error not generable show error message
+         * 
+         * Params:
+         * truckPlate -> Plate to query
+         */
+        void GetVisirunPosition(string truckPlate);
+    }
+}

@@ -1,0 +1,7 @@
+namespace meltetix
+{
+    /// <summary>
+    /// Result kinds for a plain service call.
+    /// </summary>
+    public enum OutcomeEvents { success, error }
+}
