@@ -10,9 +10,25 @@ using Microsoft.AppCenter.Crashes;
 
 namespace meltetix
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HomePage : ContentPage
     {
+		private Frame missions;
+		private Grid missionsGrid;
+		private Frame trucks;
+		private Grid trucksGrid;
+		private Frame sleptOut;
+		private Grid sleptGrid;
+		private Frame settings;
+		private Grid settingsGrid;
+		private Frame dataQueue;
+		private Grid DataQueueGrid;
+		private Frame check;
+		private Grid CheckListGrid;
+		private Frame flotta;
+		private Grid flottaGrid;
+		private Label clock;
+		private Label ver;
+
 		/// <summary>
 		/// Builds the page in code; the slept-out button and label share row 2, their visibility
 		/// bindings deciding which shows.

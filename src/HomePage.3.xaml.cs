@@ -7,16 +7,14 @@ using Xamarin.Forms.Xaml;
 
 namespace meltetix
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HomePage : ContentPage
     {
         /// <summary>
-        /// Runs on every appearance, so the RELOAD subscription is added again each time the page
-        /// shows; device data and the bell state are refreshed before permissions are checked.
+        /// Runs from OnAppearing on every appearance; device data and the bell state are refreshed
+        /// before permissions are checked.
         /// </summary>
-        protected override async void OnAppearing()
+        private async System.Threading.Tasks.Task RefreshDeviceData()
         {
-            base.OnAppearing();
             try
             {
                 
@@ -33,13 +31,6 @@ namespace meltetix
                     PushNotificationManager.Instance.ReadList().Read.ToString();
                 DependencyService.Get<INotificationService>().ClearNotifications();
         
-                // Any RELOAD message re-requests mission data through the binder's presenter.
-                MessagingCenter.Subscribe<string>(this, "RELOAD", (sender) =>
-                {
-                    Reload();
-                 
-                });
-                
                 await DevicePermissions.Check();
 
             }

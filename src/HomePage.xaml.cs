@@ -130,6 +130,7 @@ namespace meltetix
 
 		protected override async void OnAppearing()
 		{
+			base.OnAppearing();
 			try
 			{
 				// Drops any subscription left from an earlier appearance, so the page never
@@ -166,6 +167,8 @@ namespace meltetix
 					return true;
 
 				});
+
+				await RefreshDeviceData();
 			}
 			catch(Exception ex)
 			{

@@ -458,6 +458,21 @@ namespace meltetix
             _presenter.ActionGetMissionData();
         }
 
+        /// <summary>
+        /// Asks the presenter for the mission data again and refreshes what is read from the
+        /// session (user, admin tile, slept out, bell); the counts and times arrive later through
+        /// Refresh(todo, done, trucks).
+        /// </summary>
+        public System.Threading.Tasks.Task LoadInitialContent()
+        {
+            _presenter.ActionGetMissionData();
+            Refresh();
+            OnPropertyChanged(nameof(Username));
+            OnPropertyChanged(nameof(IsAdmin));
+            OnPropertyChanged(nameof(NotificationImageSource));
+            return System.Threading.Tasks.Task.CompletedTask;
+        }
+
         public void Logout()
         {
             _presenter.Logout();

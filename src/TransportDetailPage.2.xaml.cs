@@ -6,6 +6,14 @@ namespace meltetix
 {
 	public partial class TransportDetailPage : ContentPage
 	{
+		/// <summary>
+		/// The factory of the package rows: one row of the package template for each package.
+		/// </summary>
+		object CreatePackageDetailView()
+		{
+			return CreateColliTemplate().CreateContent();
+		}
+
 		DataTemplate CreateColliTemplate()
 		{
 			return new DataTemplate(() =>

@@ -12,7 +12,6 @@ using static meltetix.GlobalFunctions;
 
 namespace meltetix
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TransportDetailPage : ContentPage
     {
 

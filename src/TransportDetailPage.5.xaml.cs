@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace meltetix
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TransportDetailPage : ContentPage
     {
         public TransportDetailPage()

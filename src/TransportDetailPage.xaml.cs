@@ -18,6 +18,8 @@ namespace meltetix
             try
             {
                 InitializeComponent();
+                LeftCarousel.ItemTemplate = new DataTemplate(CreateDetailTemplateView);
+                BindableLayout.SetItemTemplate(ColliList, new DataTemplate(CreatePackageDetailView));
 
                 // The binder must exist before BindingContext is set, since every bound property
                 // reads through it.

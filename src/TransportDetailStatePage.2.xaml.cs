@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace meltetix
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class TransportDetailStatePage : ContentPage
 	{
 		/// <summary>

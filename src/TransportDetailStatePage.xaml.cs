@@ -20,6 +20,7 @@ namespace meltetix
 		public TransportDetailStatePage (TransportViewModel transport)
 		{
 			InitializeComponent ();
+			PicturesList.ItemTemplate = CreatePictureTemplate ();
 			_viewBinder = new TransportDetailStatePageViewBinder (this, transport);
 			// Bindings in the XAML resolve against the binder, not the page or the transport
 			// model.

@@ -17,20 +17,8 @@ using Xamarin.Forms.Xaml;
 
 namespace meltetix
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TransportPage : ContentPage
     {
-        /// <summary>
-        /// Points at the page itself.
-        /// </summary>
-        private TransportPage TransportControl;
-        /// <summary>
-        /// One template instance serves both the ListView's ItemTemplate and the
-        /// "detailViewTemplate" resource, so both use the same cell factory.
-        /// </summary>
-        private DataTemplate DetailViewTemplate;
-        private ListView DetailViewList;
-
         /// <summary>
         /// Builds the whole page in code. The named converters live in Resources, but the bindings
         /// below take the same instances directly.
@@ -58,7 +46,7 @@ namespace meltetix
                 { "detailViewTemplate", DetailViewTemplate }
             };
 
-            SetBinding(Page.TitleProperty, "Username");
+            this.SetBinding(Page.TitleProperty, "Username");
             NavigationPage.SetHasNavigationBar(this, false);
 
             // Next transport header
@@ -477,11 +465,20 @@ namespace meltetix
             buttonsGrid.Children.Add(toDoButton);
             buttonsGrid.Children.Add(doneButton);
 
+            // Search on the rows' notes
+            var searchBar = new SearchBar
+            {
+                Placeholder = "Cerca nelle note",
+                HorizontalOptions = LayoutOptions.FillAndExpand
+            };
+            searchBar.TextChanged += SearchBar_TextChanged;
+
             var rootLayout = new StackLayout
             {
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.FillAndExpand
             };
+            rootLayout.Children.Add(searchBar);
             rootLayout.Children.Add(mainGrid);
             rootLayout.Children.Add(buttonsGrid);
 

@@ -4,9 +4,16 @@ using Xamarin.Forms.Xaml;
 
 namespace meltetix
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TransportPage : ContentPage
     {
+        /// <summary>
+        /// The factory of DetailViewTemplate: one new row for each item of the list.
+        /// </summary>
+        private object CreateDetailViewCell()
+        {
+            return new TransportCellTemplate().LoadDataTemplate();
+        }
+
         /// <summary>
         /// Builds the transport-stop row entirely in code; every element binds by property name to
         /// the row's item, so renaming a view-model property silently blanks the matching element

@@ -4,11 +4,17 @@ using Xamarin.Forms.Xaml;
 
 namespace meltetix {
 	[XamlFilePath("Logic\\Transport\\View\\TransportPage.xaml")]
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class TransportPage : ContentPage {
+		/// <summary>
+		/// Points at the page itself.
+		/// </summary>
 		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
 		private ContentPage TransportControl;
 
+		/// <summary>
+		/// One template instance serves both the ListView's ItemTemplate and the
+		/// "detailViewTemplate" resource, so both use the same cell factory.
+		/// </summary>
 		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
 		private DataTemplate DetailViewTemplate;
 

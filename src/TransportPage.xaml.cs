@@ -84,14 +84,14 @@ namespace meltetix
 
         void ListView_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
-            var item = (TransportViewModel)((ListView)sender).SelectedItem;
+            var item = (TransportViewModel)((Xamarin.Forms.ListView)sender).SelectedItem;
             if (item == null)
                 return;
             // Clearing the selection lets the same job be tapped again; otherwise ItemSelected
             // would not fire for an item that stays selected. Setting it to null re-enters this
             // handler, which the null check ends.
             _viewBinder.GoTransportDetail(item);
-            ((ListView)sender).SelectedItem = null;
+            ((Xamarin.Forms.ListView)sender).SelectedItem = null;
         }
 
         void SearchBar_TextChanged(object sender, TextChangedEventArgs e)
