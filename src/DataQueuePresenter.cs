@@ -30,7 +30,11 @@ namespace meltetix
                     continue;
 
                 var row = detail.Clone();
-                row.QueuedStatusText = queued.TransportDetailStateType.ToString() + " " + queued.Date + " " + queued.Time;
+                // For example "IN CODA: Letto 14/12/2026 10:43"; the state's code stands in when the
+                // state table has no description for it.
+                var description = SessionManager.GetStateDescription(SessionManager.Instance.GetIDState(queued.TransportDetailStateType)) ?? queued.TransportDetailStateType.ToString();
+                var when = queued.Date.FormatDateTime(queued.Time);
+                row.QueuedStatusText = "IN CODA: " + description + (when.HasValue ? " " + when.Value.ToString("dd/MM/yyyy HH:mm") : "");
                 list.Add(row);
             }
             _view.DataQueueList = list;
