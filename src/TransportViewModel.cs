@@ -203,28 +203,36 @@ namespace meltetix
         #region State
 
         /// <summary>
-        /// Code of the current state; null while the state table is not loaded or doesn't know
-        /// IDState.
+        /// Id of the state the row is in: IDState, or, when IDState is a reason (a sub-state of
+        /// the table), the state the reason belongs to.
         /// </summary>
         [JsonIgnore]
-        public EN_TRANSPORT_STATE? StateCode => SessionManager.GetStateCode(IDState);
+        int? MainIDState => SessionManager.TransportDetailStates?.States?.FirstOrDefault(s => s.IdState == IDState)?.IdSubState ?? IDState;
 
         /// <summary>
-        /// Description of the current state; when the row also carries a different sub-state, its
-        /// description follows after " - ".
+        /// Code of the current state (of its main state for a reason); null while the state table
+        /// is not loaded or doesn't know IDState.
+        /// </summary>
+        [JsonIgnore]
+        public EN_TRANSPORT_STATE? StateCode => SessionManager.GetStateCode(MainIDState);
+
+        /// <summary>
+        /// Description of the current state, followed after " - " by the reason's when the row
+        /// carries one (in IDState or in IDSubState).
         /// </summary>
         [JsonIgnore]
         public string StateDescription
         {
             get
             {
-                var description = SessionManager.GetStateDescription(IDState);
-                if (IDSubState.HasValue && IDSubState != IDState)
+                var description = SessionManager.GetStateDescription(MainIDState);
+                var idReason = MainIDState != IDState ? IDState : IDSubState;
+                if (idReason.HasValue && idReason != MainIDState)
                 {
-                    var subDescription = SessionManager.GetStateDescription(IDSubState);
-                    if (!string.IsNullOrEmpty(subDescription))
+                    var reason = SessionManager.GetStateDescription(idReason);
+                    if (!string.IsNullOrEmpty(reason))
                     {
-                        return string.IsNullOrEmpty(description) ? subDescription : description + " - " + subDescription;
+                        return string.IsNullOrEmpty(description) ? reason : description + " - " + reason;
                     }
                 }
                 return description;
@@ -232,10 +240,11 @@ namespace meltetix
         }
 
         /// <summary>
-        /// Colour of the current state from the state table, as a string for stringToColorConverter.
+        /// Colour of the current state from the state table (a reason without its own colour takes
+        /// its main state's), as a string for stringToColorConverter.
         /// </summary>
         [JsonIgnore]
-        public string StateColor => SessionManager.GetStateColor(IDState);
+        public string StateColor => SessionManager.GetStateColor(IDState) ?? SessionManager.GetStateColor(MainIDState);
 
         /// <summary>
         /// When the current state was set; null without a state date.
@@ -254,19 +263,7 @@ namespace meltetix
         /// has reasons (sub-states), or a reason of such a state.
         /// </summary>
         [JsonIgnore]
-        public bool IsCloseState
-        {
-            get
-            {
-                if (!IDState.HasValue)
-                    return false;
-                if (IsClosing(IDState.Value))
-                    return true;
-                // A reason carries its parent's id in IdSubState.
-                var parentId = SessionManager.TransportDetailStates?.States?.FirstOrDefault(s => s.IdState == IDState.Value)?.IdSubState;
-                return parentId.HasValue && IsClosing(parentId.Value);
-            }
-        }
+        public bool IsCloseState => MainIDState.HasValue && IsClosing(MainIDState.Value);
 
         /// <summary>
         /// States that can follow the current one (all those of the next step); null when there are
