@@ -398,7 +398,7 @@ namespace meltetix
         {
             get
             {
-                var date = string.IsNullOrEmpty(Date) ? null : Date.ToDate();
+                DateTime? date = string.IsNullOrEmpty(Date) ? null : Date.ToDate();
                 return date.HasValue ? date.Value.ToString("dddd d MMMM yyyy").ToUpper() : Date;
             }
         }
