@@ -445,14 +445,14 @@ namespace meltetix
         }
 
         /// <summary>
-        /// Sets LocationDistance to the distance in km (one decimal) from the given position to the
-        /// location; nothing changes without a position or the location's coordinates.
+        /// Sets LocationDistance to the distance in km from the given position to the location;
+        /// nothing changes without a position or the location's coordinates.
         /// </summary>
         public void CalculateDistance(Position? position)
         {
             if (position == null || !LocationLat.HasValue || !LocationLon.HasValue)
                 return;
-            LocationDistance = Math.Round(GeoUtility.CalculateDistance(position.Value.Latitude, position.Value.Longitude, LocationLat.Value, LocationLon.Value), 1);
+            LocationDistance = GeoUtility.CalculateDistance(position.Value.Latitude, position.Value.Longitude, LocationLat.Value, LocationLon.Value);
         }
 
         /// <summary>
