@@ -40,12 +40,8 @@ namespace Plugin.Fingerprint.Abstractions
     {
         Unknown,
         Succeeded,
-        FallbackRequested,
         Failed,
         Canceled,
-        TooManyAttempts,
-        UnknownError,
-        NotAvailable,
-        Denied
+        NotAvailable
     }
 }
