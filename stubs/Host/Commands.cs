@@ -153,6 +153,9 @@ namespace meltetix.Host
                 case CheckBox check:
                     ((IElementController)check).SetValueFromRenderer(CheckBox.IsCheckedProperty, !check.IsChecked);
                     return null;
+                case PopupPage popup when item.Kind == "background":
+                    Observe(popup.SendBackgroundClick());
+                    return null;
                 case SignaturePad.Forms.SignaturePadView pad when item.Kind == "clear":
                     pad.Clear();
                     return null;

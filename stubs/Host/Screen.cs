@@ -19,7 +19,7 @@ namespace meltetix.Host
     public class ScreenItem
     {
         public int Number { get; internal set; }
-        /// <summary>entry, editor, search, button, imagebutton, tap, row, action, switch, checkbox, signature, clear (the pad's clear button), select.</summary>
+        /// <summary>entry, editor, search, button, imagebutton, tap, row, action, switch, checkbox, signature, clear (the pad's clear button), select (a CollectionView item), background (a tap outside the popup).</summary>
         public string Kind { get; internal set; }
         /// <summary>The item's line as shown, without its number.</summary>
         public string Text { get; internal set; }
@@ -149,6 +149,12 @@ namespace meltetix.Host
                 var lines = new List<Line>();
                 var walker = new Walker(snapshot);
                 walker.Walk(page, lines);
+                if (page is PopupPage popup)
+                {
+                    var outside = new ScreenItem { Number = snapshot.Items.Count + 1, Kind = "background", Element = popup, Text = "outside the popup" };
+                    snapshot.Items.Add(outside);
+                    lines.Add(new Line { Text = outside.Text, Item = outside });
+                }
                 foreach (var line in lines)
                     snapshot.Lines.Add(new string(' ', 2 + line.Indent * 2) + (line.Item != null ? "[" + line.Item.Number + "] " : "") + line.Text);
             }
