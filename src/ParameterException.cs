@@ -1,0 +1,57 @@
+using System;
+
+namespace meltetix
+{
+    /// <summary>
+    /// Failure of a parameter or version call.
+    /// </summary>
+    public class ParameterException : Exception
+    {
+        /// <summary>
+        /// Kinds of failure the callers tell apart.
+        /// </summary>
+        public enum Types { generic, invalidData, authFailed }
+
+        /// <summary>
+        /// Kind of this failure.
+        /// </summary>
+        public Types Type { get; private set; }
+
+        /// <summary>
+        /// Constructor of the exception.
+        /// </summary>
+        /// <param name="type">Kind of failure.</param>
+        /// <param name="message">Message string.</param>
+        /// <param name="exception">Inner exception raised in the code.</param>
+        public ParameterException(Types type, string message = null, Exception exception = null) : base(message, exception)
+        {
+            Type = type;
+        }
+
+        /// <summary>
+        /// Generic failure wrapping the exception caught in the code.
+        /// </summary>
+        /// <param name="message">Message string.</param>
+        /// <param name="exception">Inner exception raised in the code.</param>
+        public ParameterException(string message, Exception exception) : base(message, exception)
+        {
+            Type = Types.generic;
+        }
+
+        /// <summary>
+        /// Maps a remote error: 401 and 403 give authFailed, every other status gives generic; the
+        /// remote message and the remote exception are kept.
+        /// </summary>
+        public static ParameterException FromRemoteException(RemoteException exception)
+        {
+            switch (exception.StatusCode)
+            {
+                case 401:
+                case 403:
+                    return new ParameterException(Types.authFailed, exception.Message, exception);
+                default:
+                    return new ParameterException(Types.generic, exception.Message, exception);
+            }
+        }
+    }
+}

@@ -1,0 +1,47 @@
+using System;
+
+namespace meltetix
+{
+    /// <summary>
+    /// Failure of the state table call.
+    /// </summary>
+    public class StateException : Exception
+    {
+        /// <summary>
+        /// Kinds of failure the callers tell apart.
+        /// </summary>
+        public enum Types { generic, invalidData, invalidUser, authFailed, noConnection }
+
+        /// <summary>
+        /// Kind of this failure.
+        /// </summary>
+        public Types Type { get; private set; }
+
+        /// <summary>
+        /// Constructor of the exception.
+        /// </summary>
+        /// <param name="type">Kind of failure.</param>
+        /// <param name="message">Message string.</param>
+        /// <param name="exception">Inner exception raised in the code.</param>
+        public StateException(Types type, string message = null, Exception exception = null) : base(message, exception)
+        {
+            Type = type;
+        }
+
+        /// <summary>
+        /// Maps a remote error: 401 and 403 give authFailed, every other status gives generic; the
+        /// remote message and the remote exception are kept.
+        /// </summary>
+        public static StateException FromRemoteException(RemoteException exception)
+        {
+            switch (exception.StatusCode)
+            {
+                case 401:
+                case 403:
+                    return new StateException(Types.authFailed, exception.Message, exception);
+                default:
+                    return new StateException(Types.generic, exception.Message, exception);
+            }
+        }
+    }
+}
