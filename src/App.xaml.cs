@@ -6,11 +6,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
 
-using nf.Helpers;
-using nf.BE;
-using nf.DA;
-using nf.DA.REST;
-using nf.DA.DEMO;
+using meltetix.Helpers;
 using Rg.Plugins.Popup.Services;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Crashes;

@@ -830,8 +830,8 @@ namespace meltetix
                 var o = await DataServiceManager.Instance.GetStates();
                 switch (o.Event)
                 {
-                    case OutcomeDataEvents.success:
-                    case OutcomeDataEvents.cache:
+                    case OutcomeDataEvents.onlineSuccess:
+                    case OutcomeDataEvents.backupSuccess:
                         {
                             // Cached states are used like fresh ones. An empty or missing list
                             // leaves the current mapping in place.
@@ -914,7 +914,6 @@ namespace meltetix
 
                             return new Outcome<bool, MissionException>(result.Error);
                         }
-                    case OutcomeEvents.cache:
                     default:
                         return new Outcome<bool, MissionException>(new MissionException(MissionException.Types.generic, "Impossibile aggiornare"));
                 }

@@ -39,7 +39,7 @@ namespace meltetix
             if (IsConnected)
             {
                 Outcome<ParameterModelContainer, ParameterException> result = await parameterDataManager.GetParameters();
-                if (result.Event == ExceptionEvents.NoError)
+                if (result.Event == OutcomeEvents.success)
                 {
                     // The backup is overwritten only after a successful call, so a failed or
                     // offline call never replaces the last good copy.
@@ -70,7 +70,7 @@ namespace meltetix
             if (IsConnected)
             {
                 Outcome<StateModelContainer, StateException> result = await transportDataManager.GetStates();
-                if (result.Event == ExceptionEvents.NoError)
+                if (result.Event == OutcomeEvents.success)
                 {
                     // This key must match the one read in the fallback below, or the backup is
                     // never found.
@@ -104,7 +104,7 @@ namespace meltetix
             if (IsConnected)
             {
                 Outcome<List<EmployeeModel>, EmployeeException> result = await userDataManager.DoGetAllEmployeeData();
-                if (result.Event == ExceptionEvents.NoError)
+                if (result.Event == OutcomeEvents.success)
                 {
                     // A null remote list is not saved, since SaveBackup skips null elements, and
                     // the call still reports fresh data.

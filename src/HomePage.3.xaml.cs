@@ -1,5 +1,4 @@
 using System;
-using nf.Helpers;
 using Plugin.Media;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;

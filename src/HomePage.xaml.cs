@@ -1,9 +1,5 @@
 using System;
 using System.Windows.Input;
-using ObmeBex.Logic.Home;
-using ObmeBex.Logic.Home.Interface;
-using ObmeBex.Logic.Services.ServerServices;
-using ObmeBex.Logic.Services.Tradizione;
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -59,7 +59,7 @@ namespace meltetix
                             };
                             // The device update result is ignored, so a failure here does not
                             // block the login.
-                            Outcome<DeviceDataModel, DeviceDataException> outcome = await RemoteDataManager.Instance.UserDataService.UpdateUserDeviceData(ddm);
+                            Outcome<DeviceDataUpdateResponse, EmployeeException> outcome = await RemoteDataManager.Instance.UserDataService.UpdateUserDeviceData(ddm);
 
                             _presenter.ActionLoginEndedWithSuccess();
                         }

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Input;
-using Logic.Common.Enums;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

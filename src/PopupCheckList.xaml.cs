@@ -172,7 +172,7 @@ namespace meltetix
                 Message = "loading ...";
                 var output = await RemoteDataManager.Instance.UserDataService.DoGetCheckList();
 
-                if (output.Event == DataEvents.OK)
+                if (output.Event == OutcomeEvents.success)
                 {
                     var list = output.Element;
                     // A null Element gives a null CheckList, which is handled like an empty one

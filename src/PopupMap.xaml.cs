@@ -3,7 +3,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms.Internals;
-using Drabetor.Mvvm;
 using Xamarin.Essentials;
 using System.Runtime.CompilerServices;
 using Map = Xamarin.Essentials.Map;

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using nf.Helpers;
+using meltetix.Helpers;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 

@@ -1,7 +1,6 @@
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using Newtonsoft.Json;
-using nf.Helpers;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
 using System;

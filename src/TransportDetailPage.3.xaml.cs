@@ -3,12 +3,7 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
-using meltetix.Logic.Controller;
-using meltetix.Logic.Generic;
-using meltetix.Logic.TransportDetail.Model;
-using meltetix.Logic.TransportDetail.View.ActionsPage;
 using Rg.Plugins.Popup.Extensions;
-using static meltetix.GlobalFunctions;
 
 namespace meltetix
 {

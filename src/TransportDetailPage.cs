@@ -1,5 +1,4 @@
 using FFImageLoading.Forms;
-using meltetix.CustomControls;
 
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using nfShared;
 using System;
 using System.Windows.Input;
 

@@ -178,8 +178,8 @@ namespace meltetix
 
             switch (result.Event)
             {
-                case OutcomeDataEvents.success:
-                case OutcomeDataEvents.offlineSuccess:
+                case OutcomeDataEvents.onlineSuccess:
+                case OutcomeDataEvents.backupSuccess:
                     if (result.Element?.States == null || result.Element.States.Count < 1)
                     {
                         return false;

@@ -1,13 +1,4 @@
 using FFImageLoading.Forms;
-using meltetix.Logic.Services.FingerprintServices;
-using meltetix.Logic.Services.LoadingServices;
-using meltetix.Logic.Services.LocationServices;
-using meltetix.Logic.Services.MissionServices;
-using meltetix.Logic.Services.NetworkInformationServices;
-using meltetix.Logic.Services.ProfileServices;
-using meltetix.Logic.Services.TransportServices;
-using meltetix.Logic.Services.UserServices;
-using meltetix.Logic.Transport.ViewModel;
 using Plugin.Fingerprint;
 using Plugin.Fingerprint.Abstractions;
 using Plugin.Media;
