@@ -31,7 +31,7 @@ namespace meltetix
         /// <value>The base URL.</value>
         private static string baseUrl { get { return ClientConstants.BaseEndpoint.BaseApi; } }
 
-        private static readonly string baseVersionUrl = ClientConstants.BaseEndpoint.BaseVersionApi;
+        private static string baseVersionUrl { get { return ClientConstants.BaseEndpoint.BaseVersionApi; } }
 
         private static readonly long bufferSize = ClientConstants.Configuration.DefaultBufferSize;
 

@@ -54,7 +54,7 @@ namespace meltetix
             /// <summary>
             /// Version check api path.
             /// </summary>
-            public static readonly string BaseVersionApi = "https://ims.backend.example/api/app.php";
+            public static string BaseVersionApi => Settings.VersionApiUrl;
         }
 
         /// <summary>
@@ -132,7 +132,7 @@ namespace meltetix
                 /// <summary>
                 /// Version endpoint path.
                 /// </summary>
-                public static readonly string ResourcePath = ClientConstants.BaseEndpoint.BaseVersionApi;
+                public static string ResourcePath => ClientConstants.BaseEndpoint.BaseVersionApi;
 
                 /// <summary>
                 /// Container used for inticating the status code returne by the API.

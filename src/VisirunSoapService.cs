@@ -55,7 +55,7 @@ namespace meltetix
 
         public static async Task<XmlDocument> CallWebServiceAsync()
         {
-            string url = "https://www.visirun.com/public/Server.php";
+            string url = Helpers.Settings.VisirunServerUrl;
             string action = "getFleetCurrentPosition";
 
             XmlDocument soapEnvelopeXml = CreateSoapEnvelope();
@@ -98,7 +98,7 @@ namespace meltetix
         /// </summary>
         public static XmlDocument CallWebService()
         {
-            var url = "https://www.visirun.com/public/Server.php";
+            var url = Helpers.Settings.VisirunServerUrl;
             var action = "getFleetCurrentPosition";
 
             XmlDocument soapEnvelopeXml = CreateSoapEnvelope();
