@@ -45,7 +45,16 @@ namespace meltetix
         /// </summary>
         public static double CalculateDistance(Position from, Position to)
         {
-            return Math.Round(Location.CalculateDistance(from.Latitude, from.Longitude, to.Latitude, to.Longitude, DistanceUnits.Kilometers), 1);
+            return CalculateDistance(from.Latitude, from.Longitude, to.Latitude, to.Longitude);
+        }
+
+        /// <summary>
+        /// Great-circle distance between two points given by their coordinates, in kilometres
+        /// rounded to one decimal.
+        /// </summary>
+        public static double CalculateDistance(double fromLatitude, double fromLongitude, double toLatitude, double toLongitude)
+        {
+            return Math.Round(Location.CalculateDistance(fromLatitude, fromLongitude, toLatitude, toLongitude, DistanceUnits.Kilometers), 1);
         }
 
         /// <summary>
