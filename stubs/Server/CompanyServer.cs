@@ -63,8 +63,13 @@ namespace ServerStub
             var urls = (builder.Configuration["urls"] ?? DefaultUrl).Split(';', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
             builder.Configuration["urls"] = string.Join(";", urls.Select(u => "http://127.0.0.1:" + LoopbackPort(u).ToString(CultureInfo.InvariantCulture)));
 
-            builder.Logging.AddFilter("Microsoft", LogLevel.Warning);
-            builder.Logging.AddFilter("Microsoft.Hosting.Lifetime", LogLevel.Information);
+            // Unless the configuration sets the log levels (--Logging:LogLevel:Default=Warning
+            // silences the server), the framework logs only warnings, the server a line a request.
+            if (!builder.Configuration.GetSection("Logging:LogLevel").Exists())
+            {
+                builder.Logging.AddFilter("Microsoft", LogLevel.Warning);
+                builder.Logging.AddFilter("Microsoft.Hosting.Lifetime", LogLevel.Information);
+            }
 
             var seedFile = dataFile ?? builder.Configuration["data"] ?? Path.Combine(AppContext.BaseDirectory, "server-data.json");
             var mediaFolder = builder.Configuration["media"] ?? Path.Combine(Path.GetTempPath(), "server-stub-media", Guid.NewGuid().ToString("N").Substring(0, 12));
