@@ -70,6 +70,8 @@ namespace meltetix.Host
             var space = line.IndexOf(' ');
             var verb = (space < 0 ? line : line.Substring(0, space)).ToLowerInvariant();
             var rest = space < 0 ? "" : line.Substring(space + 1).Trim();
+            if ((verb == "tap" || verb == "type" || verb == "draw") && Dialogs.Open.Count > 0)
+                return "a dialog is open: answer it (or back)";
             switch (verb)
             {
                 case "tap":

@@ -2,6 +2,7 @@
 // Page.DisplayAlert / DisplayActionSheet / DisplayPromptAsync ask the platform for.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -167,9 +168,11 @@ namespace meltetix.Host
             setResult();
         }
 
+        /// <summary>Same button text, ignoring case and accents ("si" answers "Sì").</summary>
         static bool Same(string a, string b)
         {
-            return b != null && string.Equals(a.Trim(), b.Trim(), StringComparison.OrdinalIgnoreCase);
+            return b != null && string.Compare(a.Trim(), b.Trim(), CultureInfo.InvariantCulture,
+                CompareOptions.IgnoreCase | CompareOptions.IgnoreNonSpace) == 0;
         }
     }
 }
