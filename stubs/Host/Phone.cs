@@ -25,6 +25,7 @@ namespace meltetix.Host
         static bool started;
         static Page shownRoot;
         static Page shownPage;
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Page, object> seenPages = new System.Runtime.CompilerServices.ConditionalWeakTable<Page, object>();
 
         /// <summary>The phone's UI thread (Xamarin.Forms' main thread).</summary>
         public static UiThread Ui { get; private set; }
@@ -207,8 +208,23 @@ namespace meltetix.Host
             if (app == null)
                 return;
             foreach (var each in AllPages(app))
+            {
                 if (!each.IsPlatformEnabled)
                     each.IsPlatformEnabled = true;
+                if (!seenPages.TryGetValue(each, out _))
+                {
+                    seenPages.Add(each, null);
+                    // Text fields take the focus when the app asks (Focus()), as native ones do.
+                    foreach (var element in ((IElementController)each).Descendants())
+                        if (element is InputView input)
+                            Screen.Focusable(input);
+                    each.DescendantAdded += (sender, e) =>
+                    {
+                        if (e.Element is InputView input)
+                            Screen.Focusable(input);
+                    };
+                }
+            }
 
             var root = app.MainPage;
             var modals = root?.Navigation.ModalStack;

@@ -234,6 +234,9 @@ namespace meltetix.Host
                 else
                 {
                     AddItem(into, item, head);
+                    var first = inner.FirstOrDefault(l => l.Item == null && !string.IsNullOrWhiteSpace(l.Text));
+                    if (first != null && head.EndsWith(": " + first.Text))
+                        inner.Remove(first);
                     foreach (var line in inner)
                     {
                         line.Indent++;
@@ -339,6 +342,15 @@ namespace meltetix.Host
                     appearedCells.Add(cell, null);
                     list.SendCellAppearing(cell);
                 }
+                ScreenItem item = null;
+                if (position != null)
+                {
+                    item = NewItem("row", cell);
+                    item.List = list;
+                    item.Group = position.Value.group;
+                    item.Index = position.Value.index;
+                    item.Item = cell.BindingContext;
+                }
                 var inner = new List<Line>();
                 switch (cell)
                 {
@@ -364,11 +376,6 @@ namespace meltetix.Host
                         into.Add(line);
                     return;
                 }
-                var item = NewItem("row", cell);
-                item.List = list;
-                item.Group = position.Value.group;
-                item.Index = position.Value.index;
-                item.Item = cell.BindingContext;
                 Group(into, item, "row" + (cell.IsEnabled ? "" : " (disabled)") + ":", inner);
                 foreach (var action in cell.ContextActions)
                     AddItem(into, NewItem("action", action), "action: " + action.Text + (action.IsEnabled ? "" : " (disabled)"), 1);
@@ -393,14 +400,14 @@ namespace meltetix.Host
                             view = CreateItemView(items, element);
                             views[element] = view;
                         }
+                        var item = NewItem("select", element);
+                        item.Items = items;
+                        item.Item = element;
                         var inner = new List<Line>();
                         if (view != null)
                             Walk(view, inner);
                         else
                             AddText(inner, element.ToString());
-                        var item = NewItem("select", element);
-                        item.Items = items;
-                        item.Item = element;
                         Group(into, item, "item:", inner);
                     }
                 }
