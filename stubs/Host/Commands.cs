@@ -26,6 +26,13 @@ namespace meltetix.Host
         /// <summary>Set by `quit`.</summary>
         public static bool Quit { get; private set; }
 
+        /// <summary>A new app start: commands run again after a `quit`.</summary>
+        internal static void Restart()
+        {
+            Quit = false;
+            LastError = null;
+        }
+
         /// <summary>The problem with the last command (unknown command, no such item...), or null.</summary>
         public static string LastError { get; private set; }
 

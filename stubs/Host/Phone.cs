@@ -121,6 +121,8 @@ namespace meltetix.Host
                 shownRoot = null;
                 shownPage = null;
                 Dialogs.Clear();
+                Commands.Restart();
+                Screen.Forget();
                 StandIns.ClearPopups();
                 App.ScreenWidth = 360;
                 App.ScreenHeight = 640;

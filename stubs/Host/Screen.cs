@@ -89,6 +89,12 @@ namespace meltetix.Host
         /// <summary>The last screen read: the numbers of `tap`, `type` and `draw` refer to it.</summary>
         public static ScreenSnapshot Last { get; private set; }
 
+        /// <summary>A new app start: the last screen read is gone.</summary>
+        internal static void Forget()
+        {
+            Last = null;
+        }
+
         /// <summary>Reads the screen now (on the UI thread) and keeps it as Last.</summary>
         public static ScreenSnapshot Read()
         {
@@ -271,7 +277,7 @@ namespace meltetix.Host
                         AddItem(into, NewItem("search", search), "search" + Hint(search.Placeholder) + ": " + (search.Text ?? "") + States(search));
                         return;
                     case Button button:
-                        AddItem(into, NewItem("button", button), "button " + (string.IsNullOrEmpty(button.Text) ? SourceName(button.ImageSource) : button.Text) + States(button));
+                        AddItem(into, NewItem("button", button), "button " + (string.IsNullOrWhiteSpace(button.Text) ? SourceName(button.ImageSource) : button.Text.Trim()) + States(button));
                         return;
                     case ImageButton imageButton:
                         AddItem(into, NewItem("imagebutton", imageButton), "image button " + Name(imageButton, null) + States(imageButton));
@@ -462,6 +468,13 @@ namespace meltetix.Host
                     if (!string.IsNullOrEmpty(name))
                         return name;
                 }
+                foreach (var element in ((IElementController)view).Descendants())
+                {
+                    var name = element is Image image ? SourceName(image.Source)
+                        : element is ImageButton button ? SourceName(button.Source) : null;
+                    if (!string.IsNullOrEmpty(name))
+                        return name;
+                }
                 return view.GetType().Name;
             }
 
@@ -470,7 +483,7 @@ namespace meltetix.Host
                 switch (source)
                 {
                     case FileImageSource file:
-                        return file.File;
+                        return System.IO.Path.GetFileName(file.File);
                     case UriImageSource uri:
                         return uri.Uri?.ToString();
                     case FontImageSource font:
