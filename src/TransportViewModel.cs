@@ -317,11 +317,18 @@ namespace meltetix
         [JsonIgnore]
         public bool Modified => IsPiainv || IsPiamod;
 
+        string _queuedStatusText;
+
         /// <summary>
-        /// Text of the state bar in the data queue page: the state that waits to be sent.
+        /// Text of the state bar in the data queue page: the text the page's presenter gives the
+        /// row, else the row's state, which waits to be sent.
         /// </summary>
         [JsonIgnore]
-        public string QueuedStatusText => "IN CODA: " + StateDescription;
+        public string QueuedStatusText
+        {
+            get { return _queuedStatusText ?? "IN CODA: " + StateDescription; }
+            set { _queuedStatusText = value; }
+        }
 
         #endregion State
 
