@@ -29,6 +29,11 @@ namespace Rg.Plugins.Popup.Pages
         /// </summary>
         public event EventHandler BackgroundClicked;
 
+        /// <summary>
+        /// Not handled by default: the platform then closes the popup.
+        /// </summary>
+        protected override bool OnBackButtonPressed() => false;
+
         protected virtual void OnAppearingAnimationBegin()
         {
         }

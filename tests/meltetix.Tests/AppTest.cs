@@ -1,0 +1,77 @@
+using System;
+using System.IO;
+using System.Linq;
+using meltetix.Host;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+using ServerStub;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace meltetix.Tests
+{
+    /// <summary>
+    /// Base of every test: the company server stand-in on a free loopback port with its seed, a
+    /// fresh data folder, the phone booted on both, and `new App()` started as the host starts it.
+    /// </summary>
+    public abstract class AppTest : IDisposable
+    {
+        protected readonly WebApplication Server;
+        protected readonly ServerData Data;
+        protected readonly string ServerUrl;
+        protected readonly string DataDir;
+
+        protected AppTest()
+        {
+            Server = CompanyServer.Create(new[] { "--urls", "http://127.0.0.1:0", "--Logging:LogLevel:Default=Warning" });
+            Server.StartAsync().GetAwaiter().GetResult();
+            ServerUrl = Server.Urls.First();
+            Data = Server.Services.GetRequiredService<ServerData>();
+            DataDir = Path.Combine(Path.GetTempPath(), "meltetix-tests", Guid.NewGuid().ToString("N"));
+            Phone.Echo = false;
+            Phone.Boot(DataDir, ServerUrl);
+            // The session lives in a singleton: a test starts as a phone that nobody used.
+            Phone.Ui?.Invoke(() => { SessionManager.Instance.UserData = null; SessionManager.Instance.EmployeeData = null; });
+            Phone.StartApp();
+        }
+
+        /// <summary>Runs a host command and returns the screen after it.</summary>
+        protected ScreenSnapshot Run(string command)
+        {
+            var screen = Commands.Run(command);
+            return screen;
+        }
+
+        /// <summary>Taps the first item whose text holds the given text.</summary>
+        protected ScreenSnapshot Tap(string text)
+        {
+            var item = Screen.Read().Find(text);
+            Assert.True(item != null, "no item '" + text + "' on:\n" + Screen.Last.Text);
+            return Run("tap " + item.Number);
+        }
+
+        /// <summary>Types into the first item whose text holds the given text.</summary>
+        protected ScreenSnapshot Type(string text, string value)
+        {
+            var item = Screen.Read().Find(text);
+            Assert.True(item != null, "no item '" + text + "' on:\n" + Screen.Last.Text);
+            return Run("type " + item.Number + " " + value);
+        }
+
+        /// <summary>Logs in from the login page with a seed user and PIN.</summary>
+        protected ScreenSnapshot Login(string user = "mario.rossi", string pin = "1234")
+        {
+            Type("utente", user);
+            // The PIN field's Completed logs in as LOGIN does.
+            var screen = Type("pin", pin);
+            return screen.Find("LOGIN") != null ? Tap("LOGIN") : screen;
+        }
+
+        public virtual void Dispose()
+        {
+            Server.StopAsync().GetAwaiter().GetResult();
+            Server.DisposeAsync().AsTask().GetAwaiter().GetResult();
+        }
+    }
+}
