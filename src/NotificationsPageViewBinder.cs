@@ -133,8 +133,8 @@ namespace meltetix
         public void UpdateView(PushNotificationList notificationList, MissionViewModel data = null)
         {
             // Kept so GoToTransportDetail can later look up the transport by id; when no data is
-            // passed it stays null.
-            _missionViewModel = data;
+            // passed (after a removal) the last one is kept.
+            _missionViewModel = data = data ?? _missionViewModel;
             ObservableCollection<ListViewModel> source = new ObservableCollection<ListViewModel>();
             foreach (var cnt in notificationList.NotificationList)
             {
