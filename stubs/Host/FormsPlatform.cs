@@ -173,6 +173,9 @@ namespace meltetix.Host
         Timer _timer;
         int _queued;
 
+        /// <summary>True while animations run (Settle waits for them to end).</summary>
+        internal static volatile bool Running;
+
         public HostTicker(UiThread ui)
         {
             _ui = ui;
@@ -181,6 +184,7 @@ namespace meltetix.Host
         protected override void EnableTimer()
         {
             _timer?.Dispose();
+            Running = true;
             _timer = new Timer(_ =>
             {
                 if (Interlocked.Exchange(ref _queued, 1) == 1)
@@ -197,6 +201,7 @@ namespace meltetix.Host
         {
             _timer?.Dispose();
             _timer = null;
+            Running = false;
         }
     }
 

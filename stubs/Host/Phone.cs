@@ -136,15 +136,15 @@ namespace meltetix.Host
         }
 
         /// <summary>
-        /// Waits until the app is quiet: nothing queued on the UI thread for quietMs, no HTTP
-        /// request in flight; at most maxMs.
+        /// Waits until the app is quiet: nothing queued on the UI thread for quietMs, no animation
+        /// running, no HTTP request in flight; at most maxMs.
         /// </summary>
         public static void Settle(int quietMs = 300, int maxMs = 5000)
         {
             var clock = Stopwatch.StartNew();
             while (clock.ElapsedMilliseconds < maxMs)
             {
-                if (Ui.IsIdle && Ui.QuietMs >= quietMs && HttpWatch.InFlight == 0)
+                if (Ui.IsIdle && Ui.QuietMs >= quietMs && !HostTicker.Running && HttpWatch.InFlight == 0)
                     return;
                 Thread.Sleep(10);
             }

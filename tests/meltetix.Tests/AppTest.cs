@@ -33,6 +33,8 @@ namespace meltetix.Tests
             Phone.Boot(DataDir, ServerUrl);
             // The session lives in a singleton: a test starts as a phone that nobody used.
             Phone.Ui?.Invoke(() => { SessionManager.Instance.UserData = null; SessionManager.Instance.EmployeeData = null; });
+            // The data services keep the server address they were made with: this test's server.
+            RemoteDataManager.RenewInstance();
             Phone.StartApp();
         }
 
@@ -72,6 +74,17 @@ namespace meltetix.Tests
         {
             Server.StopAsync().GetAwaiter().GetResult();
             Server.DisposeAsync().AsTask().GetAwaiter().GetResult();
+        }
+
+        /// <summary>
+        /// Lets the phone run until it shows a page of that type (at most 10 s): a login or a
+        /// tile's animation may outlast one settle on a busy machine. Returns the screen.
+        /// </summary>
+        protected ScreenSnapshot WaitForPage(string pageType)
+        {
+            for (int i = 0; i < 100 && Screen.Read().PageType != pageType; i++)
+                Phone.Wait(TimeSpan.FromMilliseconds(100));
+            return Screen.Read();
         }
     }
 }
