@@ -45,12 +45,11 @@ namespace meltetix
         {
             _currentPage = currentPage;
 
-            // One presenter serves as both the action and the data presenter, and mission data is
-            // requested as soon as the binder exists.
+            // One presenter serves as both the action and the data presenter; the mission data is
+            // requested when the page appears (LoadInitialContent).
             HomePresenter homePresenter = new HomePresenter(this);
             _presenter = homePresenter;
             _dataPresenter = homePresenter;
-            _presenter.ActionGetMissionData();
 
             // The clock shows minutes only, so a tick every 60 seconds is enough; returning true
             // keeps the timer running for the life of the app.
@@ -364,9 +363,8 @@ namespace meltetix
                     // when it is later or when there is no planned end.
                     TimeColor = endtime != null && remainingTime <= endtime ? Color.Black : Color.Red;
 
-                    // Hours do not roll into days here, so a remaining time of 26 hours shows as
-                    // "2h".
-                    RemainingTime = DataHandlerManager.Instance.ActiveRemaining.Value.ToString(@"h'h 'm'm '");
+                    // Whole hours, days included: a remaining time of 26 hours shows as "26h".
+                    RemainingTime = string.Format("{0}h {1}m ", (int)DataHandlerManager.Instance.ActiveRemaining.Value.TotalHours, DataHandlerManager.Instance.ActiveRemaining.Value.Minutes);
 
                     // Only the day of year is compared, so the same day in another year still
                     // shows the time alone.
@@ -459,7 +457,7 @@ namespace meltetix
         }
 
         /// <summary>
-        /// Asks the presenter for the mission data again and refreshes what is read from the
+        /// Asks the presenter for the mission data and refreshes what is read from the
         /// session (user, admin tile, slept out, bell); the counts and times arrive later through
         /// Refresh(todo, done, trucks).
         /// </summary>
