@@ -1966,9 +1966,9 @@ namespace meltetix
         }
 
         /// <summary>
-        /// Gives one entry per grouped row with td's group id. Customer, note and package fields
-        /// come from td and its transport for every entry; only PairedLocation is found per grouped
-        /// row. Null when td has no group, when there are no grouped rows, or on any exception.
+        /// Gives one entry per grouped row with td's group id: that row's customer, note, packages
+        /// and paired location. Null when td has no group, when there are no grouped rows, or on
+        /// any exception.
         /// </summary>
         static List<GroupDetailViewModel> GetGroupedDetails(TransportDetailModel td, MissionData missionData, bool isActive)
         {
@@ -1989,7 +1989,7 @@ namespace meltetix
                 if (groupedTds is null || groupedTds.Count() == 0) { return null; }
                 foreach (var gtd in groupedTds)
                 {
-                    var transport = missionData.Generic.Transports.FirstOrDefault(t => t.IdTransport == td.IdTransport);
+                    var transport = missionData.Generic.Transports.FirstOrDefault(t => t.IdTransport == gtd.IdTransport);
                     CustomerModel customer = missionData.Generic.Customers.FirstOrDefault(c => c.IdCustomer == transport.IdCustomer);
                     // The paired row is searched in the active or the archived section, matching
                     // isActive.
@@ -1998,7 +1998,7 @@ namespace meltetix
                     groupDetails.Add(new GroupDetailViewModel()
                     {
                         Customer = new CustomerViewModel() { Code = customer?.Code, Name = customer?.Name, Nick = customer?.Nick },
-                        Note = td.Note,
+                        Note = gtd.Note,
                         PairedLocation = loc,
                         PackagesDetail = transport.PackagesDetail,
                         Complete = transport.Complete,

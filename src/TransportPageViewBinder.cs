@@ -327,8 +327,8 @@ namespace meltetix
         }
 
         /// <summary>
-        /// An empty query restores the full list. Matching on Note ignores case, and a null Note
-        /// would throw.
+        /// An empty query restores the full list. Matching on Note ignores case; a row without a
+        /// note doesn't match.
         /// </summary>
         public void Search(string text)
         {
@@ -338,7 +338,7 @@ namespace meltetix
                 return;
             }
 
-            var list = MissionDetails.Where(o => o.Note.Contains(text, StringComparison.OrdinalIgnoreCase)).ToList();
+            var list = MissionDetails.Where(o => o.Note != null && o.Note.Contains(text, StringComparison.OrdinalIgnoreCase)).ToList();
             FilteredMissionDetails = new ObservableCollection<TransportViewModel>(list);
         }
 

@@ -121,20 +121,29 @@ namespace meltetix
         }
 
         /// <summary>
-        /// True when the row has a state the driver set (not planned or cancelled) and no other
-        /// row held here has a later state time.
+        /// True when the row has a state the driver set and no other row held here has a state
+        /// the driver set later: the undo takes back the driver's last operation.
         /// </summary>
         private bool IsLastState(TransportViewModel transport)
         {
-            if (!transport.StateDateTime.HasValue
-                || transport.StateCode == EN_TRANSPORT_STATE.PIAINV
-                || transport.StateCode == EN_TRANSPORT_STATE.PIAMOD
-                || transport.StateCode == EN_TRANSPORT_STATE.CAN)
+            if (!IsSetByDriver(transport))
                 return false;
 
             var rows = (ActiveMissionDetails ?? Enumerable.Empty<TransportViewModel>())
                 .Concat(ArchiviedMissionDetails ?? Enumerable.Empty<TransportViewModel>());
-            return !rows.Any(t => t.StateDateTime.HasValue && t.StateDateTime.Value > transport.StateDateTime.Value);
+            return !rows.Any(t => IsSetByDriver(t) && t.StateDateTime.Value > transport.StateDateTime.Value);
+        }
+
+        /// <summary>
+        /// A state with a time that the office doesn't set: not planned (PIAINV, PIAMOD) or
+        /// cancelled.
+        /// </summary>
+        private static bool IsSetByDriver(TransportViewModel transport)
+        {
+            return transport.StateDateTime.HasValue
+                && transport.StateCode != EN_TRANSPORT_STATE.PIAINV
+                && transport.StateCode != EN_TRANSPORT_STATE.PIAMOD
+                && transport.StateCode != EN_TRANSPORT_STATE.CAN;
         }
     }
 }

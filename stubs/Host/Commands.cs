@@ -20,7 +20,7 @@ namespace meltetix.Host
     {
         /// <summary>The commands, as `help` shows them.</summary>
         public const string Help =
-            "tap N | type N TEXT | back | answer TEXT | push TITLE | MESSAGE | KEY=VALUE ... | camera FILE | camera none\n" +
+            "tap N | type N TEXT | pull N | back | answer TEXT | push TITLE | MESSAGE | KEY=VALUE ... | camera FILE | camera none\n" +
             "draw N X,Y X,Y ... | finger ok|fail|none | net on|off | wait SECONDS | help | quit";
 
         /// <summary>Set by `quit`.</summary>
@@ -77,7 +77,7 @@ namespace meltetix.Host
             var space = line.IndexOf(' ');
             var verb = (space < 0 ? line : line.Substring(0, space)).ToLowerInvariant();
             var rest = space < 0 ? "" : line.Substring(space + 1).Trim();
-            if ((verb == "tap" || verb == "type" || verb == "draw") && Dialogs.Open.Count > 0)
+            if ((verb == "tap" || verb == "type" || verb == "draw" || verb == "pull") && Dialogs.Open.Count > 0)
                 return "a dialog is open: answer it (or back)";
             switch (verb)
             {
@@ -85,6 +85,8 @@ namespace meltetix.Host
                     return Tap(rest);
                 case "type":
                     return Type(rest);
+                case "pull":
+                    return Pull(rest);
                 case "back":
                     return Phone.Ui.Invoke(() => Back());
                 case "answer":
@@ -204,6 +206,26 @@ namespace meltetix.Host
                         return "draw on the signature pad: draw " + item.Number + " X,Y X,Y ...";
                     return "[" + item.Number + "] can't be tapped";
             }
+        }
+
+        /// <summary>
+        /// Pulls down the list that row N is in, as a finger does to refresh it: the list refreshes
+        /// when it allows pull to refresh.
+        /// </summary>
+        static string Pull(string rest)
+        {
+            var item = Item(rest, out string error);
+            if (item == null)
+                return error;
+            if (item.List == null)
+                return "[" + item.Number + "] is not a row of a list";
+            return Phone.Ui.Invoke(() =>
+            {
+                if (!item.List.IsPullToRefreshEnabled || !IsEnabled(item.List))
+                    return "the list of [" + item.Number + "] can't be pulled to refresh";
+                ((IListViewController)item.List).SendRefreshing();
+                return (string)null;
+            });
         }
 
         /// <summary>A view takes touches when it and every parent are enabled.</summary>
