@@ -1504,7 +1504,7 @@ namespace meltetix
                         refRequest.SetError(ex);
                         App.TrackError(ex);
                     }
-                    AddToLog(request.ID, "SendMedia state:" + request.State.ToString() + " media:" + ((TransportDetailMediaUploadModel)request.Data).MediaPath.Split('/').Last());
+                    AddToLog(request.ID, "SendMedia state:" + request.State.ToString() + " media:" + ((TransportDetailMediaUploadModel)request.Data).MediaPath?.Split('/').Last());
                 }
 
                 CleanMediaQueue();

@@ -14,6 +14,7 @@ namespace meltetix
         /// <summary>
         /// data della richiesta
         /// </summary>
+        [JsonProperty(TypeNameHandling = TypeNameHandling.Auto)]
         public object Data { get; private set; }
 
         /// <summary>

@@ -131,13 +131,13 @@ namespace meltetix
             }
         }
         /// <summary>
-        /// Any type other than U shows the unloading label; only U shows the loading label.
+        /// U (unloading) shows the unloading label; any other type shows the loading label.
         /// </summary>
         public string ChangeStateDate
         {
             get
             {
-                if (TransportDetail.Type != EN_TRANSPORT_TYPE.U)
+                if (TransportDetail.Type == EN_TRANSPORT_TYPE.U)
                 {
                     return "Orario di inizio scarico: " + DateTime.Now.ToShortTimeString();
                 }
