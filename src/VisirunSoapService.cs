@@ -65,15 +65,10 @@ namespace meltetix
             // A null resolver stops the loaded XML from fetching external entities or DTDs.
             xmlDoc.XmlResolver = null;
 
-            // The response is fetched twice, so the request goes out once through GetResponseAsync
-            // and once more through BeginGetResponse. Only the second result is read.
             var r = await webRequest.GetResponseAsync();
-            IAsyncResult asyncResult = webRequest.BeginGetResponse(null, null);
-            // This blocks the calling thread until the response arrives.
-            asyncResult.AsyncWaitHandle.WaitOne();
             string content;
 
-            using (var webResponse = webRequest.EndGetResponse(asyncResult))
+            using (var webResponse = r)
             {
                 using (var rd = new StreamReader(webResponse.GetResponseStream()))
                 {
