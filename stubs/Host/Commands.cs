@@ -21,7 +21,7 @@ namespace meltetix.Host
         /// <summary>The commands, as `help` shows them.</summary>
         public const string Help =
             "tap N | type N TEXT | back | answer TEXT | push TITLE | MESSAGE | KEY=VALUE ... | camera FILE | camera none\n" +
-            "draw N X,Y X,Y ... | finger ok|fail|none | net on|off | wait SECONDS | help | quit";
+            "draw N X,Y X,Y ... | pull [N] | finger ok|fail|none | net on|off | wait SECONDS | help | quit";
 
         /// <summary>Set by `quit`.</summary>
         public static bool Quit { get; private set; }
@@ -95,6 +95,8 @@ namespace meltetix.Host
                     return Camera(rest);
                 case "draw":
                     return Draw(rest);
+                case "pull":
+                    return Pull(rest);
                 case "finger":
                     return Finger(rest);
                 case "net":
@@ -348,6 +350,33 @@ namespace meltetix.Host
             }
             Phone.Ui.Invoke(() => StandIns.AddStroke(item.Element, points));
             return null;
+        }
+
+        /// <summary>
+        /// Pulls a list down to refresh it, as a finger does: the list of row N, else the first
+        /// list on the screen that can be pulled.
+        /// </summary>
+        static string Pull(string rest)
+        {
+            ListView list = null;
+            if (rest.Length > 0)
+            {
+                var item = Item(rest, out string error);
+                if (item == null)
+                    return error;
+                list = item.List;
+                if (list == null)
+                    return "[" + item.Number + "] is not a row of a list";
+            }
+            var shown = (Screen.Last ?? Screen.Read()).Lists;
+            return Phone.Ui.Invoke(() =>
+            {
+                list = list ?? shown.FirstOrDefault(l => l.IsPullToRefreshEnabled);
+                if (list == null || !list.IsPullToRefreshEnabled || !IsEnabled(list))
+                    return "no list on the screen can be pulled";
+                list.BeginRefresh();
+                return (string)null;
+            });
         }
 
         static string Finger(string rest)

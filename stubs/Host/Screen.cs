@@ -52,6 +52,8 @@ namespace meltetix.Host
         public List<string> Lines { get; } = new List<string>();
         public List<ScreenItem> Items { get; } = new List<ScreenItem>();
         public List<Dialog> Dialogs { get; } = new List<Dialog>();
+        /// <summary>The lists shown, in screen order.</summary>
+        public List<ListView> Lists { get; } = new List<ListView>();
 
         /// <summary>The item with that number, or null.</summary>
         public ScreenItem this[int number] => Items.FirstOrDefault(i => i.Number == number);
@@ -297,6 +299,10 @@ namespace meltetix.Host
                         if (!pad.IsBlank)
                             AddItem(into, NewItem("clear", pad), "button " + (string.IsNullOrEmpty(pad.ClearText) ? "clear" : pad.ClearText) + " (signature pad)", 1);
                         return;
+                    case Xamarin.Forms.Maps.Map map:
+                        AddText(into, "map" + (map.VisibleRegion == null ? "" : " at " + map.VisibleRegion.Center) + ": "
+                            + (map.Pins.Count == 0 ? "no pins" : string.Join("; ", map.Pins.Select(p => "pin " + p.Label + " " + p.Position))));
+                        return;
                     case ListView list:
                         WalkList(list, into);
                         return;
@@ -313,6 +319,7 @@ namespace meltetix.Host
             void WalkList(ListView list, List<Line> into)
             {
                 var controller = (IListViewController)list;
+                _snapshot.Lists.Add(list);
                 if (controller.HeaderElement != null)
                     Walk(controller.HeaderElement, into);
                 var templated = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
