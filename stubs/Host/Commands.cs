@@ -20,8 +20,8 @@ namespace meltetix.Host
     {
         /// <summary>The commands, as `help` shows them.</summary>
         public const string Help =
-            "tap N | type N TEXT | pull N | back | answer TEXT | push TITLE | MESSAGE | KEY=VALUE ... | camera FILE | camera none\n" +
-            "draw N X,Y X,Y ... | finger ok|fail|none | net on|off | wait SECONDS | help | quit";
+            "tap N | type N TEXT | back | answer TEXT | push TITLE | MESSAGE | KEY=VALUE ... | camera FILE | camera none\n" +
+            "draw N X,Y X,Y ... | pull [N] | finger ok|fail|none | net on|off | wait SECONDS | help | quit";
 
         /// <summary>Set by `quit`.</summary>
         public static bool Quit { get; private set; }
@@ -85,8 +85,6 @@ namespace meltetix.Host
                     return Tap(rest);
                 case "type":
                     return Type(rest);
-                case "pull":
-                    return Pull(rest);
                 case "back":
                     return Phone.Ui.Invoke(() => Back());
                 case "answer":
@@ -97,6 +95,8 @@ namespace meltetix.Host
                     return Camera(rest);
                 case "draw":
                     return Draw(rest);
+                case "pull":
+                    return Pull(rest);
                 case "finger":
                     return Finger(rest);
                 case "net":
@@ -206,26 +206,6 @@ namespace meltetix.Host
                         return "draw on the signature pad: draw " + item.Number + " X,Y X,Y ...";
                     return "[" + item.Number + "] can't be tapped";
             }
-        }
-
-        /// <summary>
-        /// Pulls down the list that row N is in, as a finger does to refresh it: the list refreshes
-        /// when it allows pull to refresh.
-        /// </summary>
-        static string Pull(string rest)
-        {
-            var item = Item(rest, out string error);
-            if (item == null)
-                return error;
-            if (item.List == null)
-                return "[" + item.Number + "] is not a row of a list";
-            return Phone.Ui.Invoke(() =>
-            {
-                if (!item.List.IsPullToRefreshEnabled || !IsEnabled(item.List))
-                    return "the list of [" + item.Number + "] can't be pulled to refresh";
-                ((IListViewController)item.List).SendRefreshing();
-                return (string)null;
-            });
         }
 
         /// <summary>A view takes touches when it and every parent are enabled.</summary>
@@ -370,6 +350,33 @@ namespace meltetix.Host
             }
             Phone.Ui.Invoke(() => StandIns.AddStroke(item.Element, points));
             return null;
+        }
+
+        /// <summary>
+        /// Pulls a list down to refresh it, as a finger does: the list of row N, else the first
+        /// list on the screen that can be pulled.
+        /// </summary>
+        static string Pull(string rest)
+        {
+            ListView list = null;
+            if (rest.Length > 0)
+            {
+                var item = Item(rest, out string error);
+                if (item == null)
+                    return error;
+                list = item.List;
+                if (list == null)
+                    return "[" + item.Number + "] is not a row of a list";
+            }
+            var shown = (Screen.Last ?? Screen.Read()).Lists;
+            return Phone.Ui.Invoke(() =>
+            {
+                list = list ?? shown.FirstOrDefault(l => l.IsPullToRefreshEnabled);
+                if (list == null || !list.IsPullToRefreshEnabled || !IsEnabled(list))
+                    return "no list on the screen can be pulled";
+                list.BeginRefresh();
+                return (string)null;
+            });
         }
 
         static string Finger(string rest)
