@@ -31,8 +31,9 @@ namespace meltetix.Tests
             DataDir = Path.Combine(Path.GetTempPath(), "meltetix-tests", Guid.NewGuid().ToString("N"));
             Phone.Echo = false;
             Phone.Boot(DataDir, ServerUrl);
-            // The session lives in a singleton: a test starts as a phone that nobody used.
-            Phone.Ui?.Invoke(() => { SessionManager.Instance.UserData = null; SessionManager.Instance.EmployeeData = null; });
+            // The session and the services (their clients keep the server address they were made
+            // with) live in singletons: a test starts as a phone that nobody used, on its server.
+            Phone.Ui?.Invoke(() => { SessionManager.Instance.UserData = null; SessionManager.Instance.EmployeeData = null; RemoteDataManager.RenewInstance(); StandIns.SetNetwork(true); });
             Phone.StartApp();
         }
 
