@@ -66,7 +66,15 @@ namespace meltetix.Tests
             Type("utente", user);
             // The PIN field's Completed logs in as LOGIN does.
             var screen = Type("pin", pin);
-            return screen.Find("LOGIN") != null ? Tap("LOGIN") : screen;
+            if (screen.Dialogs.Count == 0 && screen.Find("LOGIN") != null && screen.Find("LOGIN (disabled)") == null)
+                screen = Tap("LOGIN");
+            // A busy machine may look quiet before the login's answer is handled: wait while it is under way.
+            for (int i = 0; i < 100 && screen.Dialogs.Count == 0 && screen.Find("LOGIN (disabled)") != null; i++)
+            {
+                Phone.Wait(TimeSpan.FromMilliseconds(100));
+                screen = Screen.Read();
+            }
+            return screen;
         }
 
         public virtual void Dispose()
