@@ -115,6 +115,9 @@ namespace meltetix.Host
         {
             if (!booted)
                 throw new InvalidOperationException("Phone.Boot first");
+            // A new launch, as a new process of the app: the stores read their files again and
+            // VersionTracking counts this launch.
+            Xamarin.Essentials.Platform.DataFolder = DataDir;
             Ui.Invoke(() =>
             {
                 started = false;
