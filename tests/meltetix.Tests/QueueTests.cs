@@ -17,7 +17,7 @@ namespace meltetix.Tests
         [Fact]
         public void OfflineChangesAreQueuedThenSentInOrderAfterARestart()
         {
-            Login();
+            SignIn();
             // The state table is loaded with the first mission list.
             Tap("MISSIONE");
             Run("back");
@@ -27,14 +27,14 @@ namespace meltetix.Tests
             Run("type 1 Consegna parziale");
             Press("CONFERMA");
             Press("CON PROBLEMI");
-            var screen = Run("answer PROBLEMA GENERICO");
-            Assert.NotNull(screen.Find("COMPLETATE (3)"));
+            Answer("PROBLEMA GENERICO");
+            Until(() => Screen.Read().Find("COMPLETATE (3)") != null);
             Phone.Ui.Invoke(() => DataHandlerManager.Instance.AddReport(new List<int> { 1, 3 }, 1, "Specchio rotto"));
 
-            screen = Run("back");
-            Assert.NotNull(screen.Find("Coda dati da inviare | (2)"));
-            screen = Tap("Coda dati da inviare");
-            Assert.Equal("DataQueuePage", screen.PageType);
+            Run("back");
+            Until(() => Screen.Read().Find("Coda dati da inviare | (2)") != null);
+            Tap("Coda dati da inviare");
+            var screen = OnPage("DataQueuePage");
             var rows = screen.Items.Where(i => i.Kind == "row").Select(i => i.Text).ToList();
             Assert.Equal(2, rows.Count);
             Assert.Contains("Congressi Torino", rows[0]);
@@ -69,7 +69,7 @@ namespace meltetix.Tests
         [Fact]
         public void RefusedStateChangeStaysQueuedBlocksTheRefreshAndIsRetried()
         {
-            Login();
+            SignIn();
             Dictionary<string, int> tokens;
             lock (Data.SyncRoot)
                 tokens = new Dictionary<string, int>(Data.Tokens);
@@ -93,7 +93,7 @@ namespace meltetix.Tests
         [Fact]
         public void NewManagerSendsTheStoredQueueButNotFinishedOrOldEntries()
         {
-            Login();
+            SignIn();
             var queue = new Queue<DataQueueRequest>(new[]
             {
                 Request(202, 7, EN_DATAQUEUE_REQUEST_STATE.TOSEND),   // at the limit: kept

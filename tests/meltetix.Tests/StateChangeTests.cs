@@ -20,12 +20,39 @@ namespace meltetix.Tests
         protected static readonly byte[] Png = Convert.FromBase64String(
             "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGP4z8AAAAMBAQDJ/pLvAAAAAElFTkSuQmCC");
 
-        /// <summary>Presses the button with exactly that text.</summary>
+        /// <summary>Logs in and waits for the home page (the login may outlast one settle).</summary>
+        protected void SignIn()
+        {
+            Login();
+            OnPage("HomePage");
+        }
+
+        /// <summary>Waits until the screen shows that page.</summary>
+        protected ScreenSnapshot OnPage(string pageType)
+        {
+            Until(() => Screen.Read().PageType == pageType);
+            return Screen.Last;
+        }
+
+        /// <summary>The dialog on top, once one is open.</summary>
+        protected static Dialog OpenDialog()
+        {
+            Until(() => Dialogs.Open.Count > 0);
+            return Dialogs.Open.Last();
+        }
+
+        /// <summary>Answers the dialog, once one is open.</summary>
+        protected ScreenSnapshot Answer(string button)
+        {
+            OpenDialog();
+            return Run("answer " + button);
+        }
+
+        /// <summary>Presses the button with exactly that text, once it shows.</summary>
         protected ScreenSnapshot Press(string text)
         {
-            var item = Screen.Read().Items.FirstOrDefault(i => i.Text == "button " + text);
-            Assert.True(item != null, "no button '" + text + "' on:\n" + Screen.Last.Text);
-            return Run("tap " + item.Number);
+            Until(() => Screen.Read().Items.Any(i => i.Text == "button " + text));
+            return Run("tap " + Screen.Last.Items.First(i => i.Text == "button " + text).Number);
         }
 
         /// <summary>
@@ -35,14 +62,15 @@ namespace meltetix.Tests
         protected ScreenSnapshot OpenStatePage(string row, string start)
         {
             Tap("MISSIONE");
-            var screen = Tap(row);
-            if (screen.Find("PRESA VISIONE") != null)
+            Until(() => Screen.Read().Find(row) != null);
+            Tap(row);
+            Until(() => Screen.Read().Items.Any(i => i.Text == "button PRESA VISIONE" || i.Text == "button " + start));
+            if (Screen.Last.Find("PRESA VISIONE") != null)
                 Press("PRESA VISIONE");
             Press(start);
-            Run("answer Si");
-            screen = Press("COMPLETA");
-            Assert.Equal("TransportDetailStatePage", screen.PageType);
-            return screen;
+            Answer("Si");
+            Press("COMPLETA");
+            return OnPage("TransportDetailStatePage");
         }
 
         /// <summary>Takes a picture with the FOTO or DDT button.</summary>
@@ -59,7 +87,7 @@ namespace meltetix.Tests
             var clock = Stopwatch.StartNew();
             while (!condition())
             {
-                Assert.True(clock.Elapsed.TotalSeconds < seconds, "timed out waiting");
+                Assert.True(clock.Elapsed.TotalSeconds < seconds, "timed out waiting on:\n" + Screen.Last?.Text);
                 Thread.Sleep(50);
             }
             Phone.Settle();
@@ -93,21 +121,22 @@ namespace meltetix.Tests
         [Fact]
         public void CompleteWithDdtPhotoAndNoteReachesTheServer()
         {
-            Login();
+            SignIn();
             var screen = OpenStatePage("Congressi Torino", "SCARICO");
             Assert.True(screen.Shows("Orario di inizio scarico"), screen.Text);
 
             // 202 needs its DDT photographed before it can be completed.
             Press("COMPLETATO");
-            Assert.Contains(Dialogs.Open, d => d.Message == "Fotografare il DDT prima di continuare.");
-            Run("answer Annulla");
+            Assert.Equal("Fotografare il DDT prima di continuare.", OpenDialog().Message);
+            Answer("Annulla");
 
             // A picture taken, zoomed, then deleted is not sent.
             Photo("FOTO");
-            Assert.Equal("PopupImage", Tap("202_media").PageType);
+            Tap("202_media");
+            OnPage("PopupImage");
             Press("CHIUDI");
             Press("CANCELLA FOTO");
-            screen = Run("answer Sì");
+            screen = Answer("Sì");
             Assert.True(screen.Shows("(empty list)"));
             Assert.Null(screen.Find("CANCELLA FOTO"));
 
@@ -117,7 +146,8 @@ namespace meltetix.Tests
             Run("type 1 Consegnato al magazziniere");
             Assert.True(Press("CONFERMA").Shows("Consegnato al magazziniere"));
             Press("COMPLETATO");
-            Assert.Equal("TransportPage", Run("answer Si").PageType);
+            Answer("Si");
+            OnPage("TransportPage");
 
             Until(() => Media(202).Count == 2);
             Assert.Equal(new[] { 4, 5 }, History(202).Select(h => h.IdState));
@@ -136,25 +166,26 @@ namespace meltetix.Tests
         [Fact]
         public void SignatureIsRequiredThenSentAsAnImage()
         {
-            Login();
+            SignIn();
             OpenStatePage("228 Km", "SCARICO");
 
             // 302 must be signed before any closing.
             Press("NON COMPLETATO");
-            Assert.Contains(Dialogs.Open, d => d.Message == "Firma il documento prima di continuare.");
-            Run("answer Annulla");
+            Assert.Equal("Firma il documento prima di continuare.", OpenDialog().Message);
+            Answer("Annulla");
 
-            Assert.Equal("PopupDetailState", Press("FIRMA").PageType);
+            Press("FIRMA");
+            OnPage("PopupDetailState");
             Run("draw 1 10,10 60,40 120,20");
             Assert.NotNull(Press("CONFERMA").Find("CANCELLA FIRMA"));
 
             // Leaving with a signature asks first.
             Tap("back.png");
-            Assert.Contains(Dialogs.Open, d => d.Message.StartsWith("Tornando indietro, i dettagli dell'esito verrano persi."));
-            Assert.Equal("TransportDetailStatePage", Run("answer Annulla").PageType);
+            Assert.StartsWith("Tornando indietro, i dettagli dell'esito verrano persi.", OpenDialog().Message);
+            Assert.Equal("TransportDetailStatePage", Answer("Annulla").PageType);
 
             Press("COMPLETATO");
-            Run("answer Si");
+            Answer("Si");
             Until(() => Media(302).Count == 1);
             Assert.Equal(5, History(302).Last().IdState);
             var sign = Media(302).Single();
@@ -168,23 +199,23 @@ namespace meltetix.Tests
         [InlineData("CON PROBLEMI", "Annulla", null, null)]
         public void ProblemReasonComesFromTheServersSubStates(string button, string answer, int? idState, int? idSubState)
         {
-            Login();
+            SignIn();
             OpenStatePage("Congressi Torino", "SCARICO");
             Press(button);
-            var sheet = Dialogs.Open.Single();
+            var sheet = OpenDialog();
             var reasons = idState == 7 ? new[] { "Destinatario assente", "Merce rifiutata", "Luogo non accessibile" }
                                        : new[] { "Quantità diversa", "Merce danneggiata", "Orario diverso dal previsto" };
             Assert.Equal(reasons.Concat(new[] { "PROBLEMA GENERICO", "Annulla" }), sheet.Buttons);
 
-            var screen = Run("answer " + answer);
+            var screen = Answer(answer);
             if (idState == null)
             {
                 Assert.Equal("TransportDetailStatePage", screen.PageType);
-                Phone.Settle();
+                Until(() => History(202).Count == 1);
                 Assert.Equal(new[] { 4 }, History(202).Select(h => h.IdState));
                 return;
             }
-            Assert.Equal("TransportPage", screen.PageType);
+            OnPage("TransportPage");
             Until(() => History(202).Count == 2);
             Assert.Equal(idState, History(202)[1].IdState);
             Assert.Equal(idSubState, History(202)[1].IdSubState);
