@@ -17,9 +17,10 @@ namespace meltetix.Tests
         protected ScreenSnapshot OpenMissionList(string user = "mario.rossi", string pin = "1234")
         {
             Login(user, pin);
-            var screen = Tap("MISSIONE");
-            Assert.Equal("TransportPage", screen.PageType);
-            return screen;
+            Tap("MISSIONE");
+            // The tile fades before it opens the list.
+            Until(() => Screen.Read().PageType == "TransportPage");
+            return Run("");
         }
 
         protected static List<ScreenItem> Rows(ScreenSnapshot screen)
