@@ -109,11 +109,6 @@ namespace meltetix.Host
             Phone.Say("opened: " + uri);
         }
 
-        /// <summary>
-        /// The running timers: a Timer nobody references is collected and never fires again.
-        /// </summary>
-        static readonly HashSet<Timer> timers = new HashSet<Timer>();
-
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {
             Timer timer = null;
@@ -131,16 +126,10 @@ namespace meltetix.Host
                         if (again)
                             timer.Change(interval, Timeout.InfiniteTimeSpan);
                         else
-                        {
-                            lock (timers)
-                                timers.Remove(timer);
                             timer.Dispose();
-                        }
                     }
                 });
             }, null, Timeout.Infinite, Timeout.Infinite);
-            lock (timers)
-                timers.Add(timer);
             timer.Change(interval, Timeout.InfiniteTimeSpan);
         }
 
