@@ -17,6 +17,7 @@ namespace meltetix.Tests
         protected ScreenSnapshot OpenMissionList(string user = "mario.rossi", string pin = "1234")
         {
             Login(user, pin);
+            Until(() => Screen.Read().Find("MISSIONE") != null);
             Tap("MISSIONE");
             // The tile fades before it opens the list.
             Until(() => Screen.Read().PageType == "TransportPage");
