@@ -33,7 +33,7 @@ namespace meltetix.Tests
             Phone.Boot(DataDir, ServerUrl);
             // The session and the services (their clients keep the server address they were made
             // with) live in singletons: a test starts as a phone that nobody used, on its server.
-            Phone.Ui?.Invoke(() => { SessionManager.Instance.UserData = null; SessionManager.Instance.EmployeeData = null; RemoteDataManager.RenewInstance(); });
+            Phone.Ui?.Invoke(() => { SessionManager.Instance.UserData = null; SessionManager.Instance.EmployeeData = null; RemoteDataManager.RenewInstance(); StandIns.SetNetwork(true); });
             Phone.StartApp();
         }
 
@@ -73,6 +73,17 @@ namespace meltetix.Tests
         {
             Server.StopAsync().GetAwaiter().GetResult();
             Server.DisposeAsync().AsTask().GetAwaiter().GetResult();
+        }
+
+        /// <summary>
+        /// Lets the phone run until it shows a page of that type (at most 10 s): a login or a
+        /// tile's animation may outlast one settle on a busy machine. Returns the screen.
+        /// </summary>
+        protected ScreenSnapshot WaitForPage(string pageType)
+        {
+            for (int i = 0; i < 100 && Screen.Read().PageType != pageType; i++)
+                Phone.Wait(TimeSpan.FromMilliseconds(100));
+            return Screen.Read();
         }
     }
 }
