@@ -98,8 +98,9 @@ namespace meltetix.Tests
                 Type("entry:", url);
                 Assert.Equal(url, Settings.CustomServerUrl);
                 // Home reloads from the other server, which doesn't know this session: each
-                // refusal says "Sessione scaduta!".
-                Tap("back.png");
+                // refusal says "Sessione scaduta!" (a timer of an earlier page may get there first).
+                if (Screen.Read().PageType != "LoginPage")
+                    Tap("back.png");
                 WaitForPage("LoginPage");
                 while (Dialogs.Open.Count > 0)
                     Run("answer Ok");
