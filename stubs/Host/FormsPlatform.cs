@@ -109,9 +109,13 @@ namespace meltetix.Host
             Phone.Say("opened: " + uri);
         }
 
+        /// <summary>The app's launch: a new launch (a new process on the phone) ends the timers of the last one.</summary>
+        public static int Launch;
+
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {
             Timer timer = null;
+            int launch = Launch;
             timer = new Timer(_ =>
             {
                 _ui.Post(() =>
@@ -119,7 +123,7 @@ namespace meltetix.Host
                     bool again = false;
                     try
                     {
-                        again = callback();
+                        again = launch == Launch && callback();
                     }
                     finally
                     {

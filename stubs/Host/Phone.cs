@@ -129,6 +129,7 @@ namespace meltetix.Host
                 StandIns.ClearPopups();
                 App.ScreenWidth = 360;
                 App.ScreenHeight = 640;
+                HostPlatformServices.Launch++;
                 App = new App();
                 App.SendStart();
                 started = true;
