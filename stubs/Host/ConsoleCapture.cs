@@ -50,6 +50,9 @@ namespace meltetix.Host
             {
                 foreach (var c in value)
                     Write(c);
+                // Each text written is one entry of the log, ended or not.
+                if (_line.Length > 0)
+                    Write('\n');
             }
         }
 
@@ -57,7 +60,8 @@ namespace meltetix.Host
         {
             lock (_line)
             {
-                Write(value);
+                foreach (var c in value ?? "")
+                    Write(c);
                 Write('\n');
             }
         }
