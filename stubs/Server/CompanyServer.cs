@@ -217,7 +217,7 @@ namespace ServerStub
                 return body.Error;
             }
             data.SaveDeviceInfo(body.Value, user);
-            return Json(new DeviceInfoResponse { Message = "Dati del dispositivo salvati", Status = 200 });
+            return Json(new MessageStatusResponse { Message = "Dati del dispositivo salvati", Status = 200 });
         }
 
         /// <summary>

@@ -44,18 +44,6 @@ namespace ServerStub
     }
 
     /// <summary>
-    /// Answer of user/device-info (DeviceDataUpdateResponse in the app).
-    /// </summary>
-    public class DeviceInfoResponse
-    {
-        [JsonPropertyName("message")]
-        public string Message { get; set; }
-
-        [JsonPropertyName("status")]
-        public int Status { get; set; }
-    }
-
-    /// <summary>
     /// Body of transport-detail-state/insert and /remove (TransportDetailStateUpdateModel and
     /// TransportDetailStateRemoveModel in the app).
     /// </summary>
@@ -207,8 +195,8 @@ namespace ServerStub
     }
 
     /// <summary>
-    /// Answer with a message and a status, as check/add-report and add-slept-out give it
-    /// (AddReportsModelResponse and SleptOutModelResponse in the app).
+    /// Answer with a message and a status, as user/device-info, check/add-report and add-slept-out
+    /// give it (DeviceDataUpdateResponse, AddReportsModelResponse and SleptOutModelResponse in the app).
     /// </summary>
     public class MessageStatusResponse
     {
