@@ -155,7 +155,7 @@ namespace ServerStub
             Map(app, "user/device-info", true, DeviceInfo);
             Map(app, "employee/employee", true, Employee);
             Map(app, "employee/all", true, AllEmployees);
-            Map(app, "state/states", true, States);
+            Map(app, "state/states", false, States);
             Map(app, "mission/current", true, CurrentMission);
             Map(app, "mission/reset", true, ResetMission);
             Map(app, "transport-detail-state/insert", true, InsertState);
@@ -262,7 +262,8 @@ namespace ServerStub
         }
 
         /// <summary>
-        /// state/states: the state table, {"states": [...]}.
+        /// state/states: the state table, {"states": [...]}, the same for every user: the app asks
+        /// for it at launch, before anyone has logged in, so it needs no session.
         /// </summary>
         static async Task<IResult> States(HttpContext context, ServerData data, UserRecord user)
         {

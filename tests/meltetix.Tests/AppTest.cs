@@ -32,8 +32,8 @@ namespace meltetix.Tests
             Phone.Echo = false;
             Phone.Boot(DataDir, ServerUrl);
             // The session and the services (their clients keep the server address they were made
-            // with) live in singletons: a test starts as a phone that nobody used, on its server.
-            Phone.Ui?.Invoke(() => { SessionManager.Instance.UserData = null; SessionManager.Instance.EmployeeData = null; RemoteDataManager.RenewInstance(); StandIns.SetNetwork(true); });
+            // with) and the state table live in singletons: a test starts as a phone that nobody used, on its server.
+            Phone.Ui?.Invoke(() => { SessionManager.TransportDetailStates = null; SessionManager.Instance.UserData = null; SessionManager.Instance.EmployeeData = null; RemoteDataManager.RenewInstance(); StandIns.SetNetwork(true); });
             Phone.StartApp();
         }
 

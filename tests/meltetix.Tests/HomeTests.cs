@@ -65,12 +65,16 @@ namespace meltetix.Tests
             Assert.True(screen.Shows(DateTime.Now.ToString("dd/MM/yyyy")));
             Assert.True(screen.Shows("ver: 1.0.0 (1)"));
 
-            // The office hands Mario one of Luca's rows (tomorrow, another truck); a push reloads.
+            // The office hands Mario one of Luca's rows (tomorrow, another truck) and closes one
+            // of his; a push reloads, and the merge sorts them with the state table of the launch.
             lock (Data.SyncRoot)
+            {
                 Data.TransportDetails.First(d => d.IdTransportDetail == 901).IdEmployee = 1;
+                Data.TransportDetails.First(d => d.IdTransportDetail == 401).IdState = 5;
+            }
             Run("push Missione | Missione aggiornata | UPDATE_MISSION=1");
             Run("back");
-            screen = Until(s => s.PageType == "HomePage" && s.Find("MISSIONE").Text.Contains("(13/2)"));
+            screen = Until(s => s.PageType == "HomePage" && s.Find("MISSIONE").Text.Contains("(12/3)"));
             Assert.Contains("(3)", screen.Find("VEICOLI").Text);
         }
 
