@@ -125,6 +125,7 @@ namespace meltetix.Tests
             Assert.NotNull(DataHandlerManager.Instance.Mission);
             Tap("RESET DATI SERVER");
             Run("answer Cancella");
+            Eventually.True(() => Received(Data, "mission/reset", 200) && DataHandlerManager.Instance.Mission == null);
             Assert.True(Received(Data, "mission/reset", 200));
             lock (Data.SyncRoot)
                 Assert.Equal(1, Data.TransportDetails.Single(d => d.IdTransportDetail == 301).IdState);
