@@ -207,8 +207,8 @@ namespace meltetix
             set
             {
                 // On the pending tab the first entry becomes the next stop and the rest fill the
-                // list below the header. An empty collection here makes First throw.
-                if (value != null && ShowActiveMissionDetails)
+                // list below the header.
+                if (value != null && value.Count > 0 && ShowActiveMissionDetails)
                 {
                     NextTransport = value != null ? value.First() : null;
                     // A next stop already in INC state is labelled as in progress instead of next.
@@ -223,8 +223,8 @@ namespace meltetix
                 }
                 else
                 {
-                    // On the finished tab, or with a null value, the whole list is shown and there
-                    // is no next stop.
+                    // On the finished tab, or with a null or empty value, the whole list is shown
+                    // and there is no next stop.
                     FilteredMissionDetails = value;
                     NextTransport = null;
                 }
