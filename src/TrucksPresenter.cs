@@ -67,8 +67,12 @@ namespace meltetix {
         }
 
         public void ActionOpenVisirunPosition(TruckModel truck) {
+            // The binder passes DrivingTruck without checking it; a row without one has no plate.
+            if (truck == null) {
+                OpenVisirunPositionError();
+                return;
+            }
             _view.IsBusy = true;
-            // Assumes truck is non-null; the binder passes DrivingTruck without checking it.
             Interactor.GetVisirunPosition(truck.Plate);
         }
 
