@@ -176,9 +176,9 @@ namespace meltetix
                         }
                         else
                         {
-                            // Gives null when no active transport has this id; reading Date on it
-                            // then throws, and the catch moves on to the next row.
-                            transport = data.Active.FirstOrDefault(t => t.IDTransportDetail.Equals(int.Parse(content.Content)));
+                            // When no active transport has this id the empty one stays, so the
+                            // archived list is searched below.
+                            transport = data.Active.FirstOrDefault(t => t.IDTransportDetail.Equals(int.Parse(content.Content))) ?? transport;
                         }
                         
                     }

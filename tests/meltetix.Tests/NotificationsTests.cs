@@ -75,6 +75,19 @@ namespace meltetix.Tests
             Assert.True(screen.Shows("Mag. Alfa"));
         }
 
+        [Fact]
+        public void ANotificationOfACompletedTransportGetsItsIcon()
+        {
+            Login();
+            WaitForPage("HomePage");
+            Run("push A | Fatto | OPEN_TRANSPORT_PAGE=102");
+            Tap("Ok");
+            var screen = Tap("bell_new.png");
+            // 102 is in the archived list only (an unloading closed yesterday).
+            var row = Assert.Single(((NotificationsPageViewBinder)screen.Page.BindingContext).DataSource);
+            Assert.Equal("unload", row.IconSource);
+        }
+
         [Theory]
         [InlineData("OPEN_TRANSPORT_PAGE=42", "Msg. ID viaggio: 42", "42", 1)]
         [InlineData("UPDATE_MISSION=1", "Msg", "1", 1)]
