@@ -12,8 +12,8 @@ namespace meltetix
         #region BindableProperty
 
         /// <summary>
-        /// Any change of this value, to true or false, runs AddZoom, which adds another tap
-        /// recognizer.
+        /// Any change of this value, to true or false, runs AddZoom, which keeps one tap
+        /// recognizer while zoom is on and none while it is off.
         /// </summary>
         public static BindableProperty EnableZoomProperty =
             BindableProperty.CreateAttached(nameof(EnableZoom), typeof(bool), typeof(BindableObject), default(bool), BindingMode.OneWay, null, (bindable, oldvalue, newvalue) => ((CustomImage)bindable).AddZoom());
@@ -59,11 +59,17 @@ namespace meltetix
             }
         }
 
+        TapGestureRecognizer zoomTap;
+
         public void AddZoom()
         {
+            this.GestureRecognizers.Remove(zoomTap);
+            if (!EnableZoom)
+                return;
             var tap = new TapGestureRecognizer();
             tap.Tapped += Tap_Tapped;
             this.GestureRecognizers.Add(tap);
+            zoomTap = tap;
         }
         async void Tap_Tapped(object sender, EventArgs e)
         {
