@@ -140,6 +140,7 @@ namespace meltetix
         public void Refresh()
         {
             grid.Children.Clear();
+            label.TextColor = TextColor;
 
             // Zero steps returns before 100 is divided by the step count, leaving the label text
             // as it was.

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using meltetix.Host;
+using Xamarin.Forms;
 using Xunit;
 
 namespace meltetix.Tests
@@ -68,6 +69,9 @@ namespace meltetix.Tests
             Assert.Equal(toDo.ToString(), screen.Lines[screen.Lines.FindIndex(l => l.Trim() == "Da fare:") + 1].Trim());
             var percentage = Math.Round(done / (double)(toDo + done) * 100, 1).ToString(new CultureInfo("it-IT")) + " %";
             Assert.True(screen.Shows(percentage), screen.Text);
+            // The percentage is written in the bar's TextColor (white on the page).
+            var bar = ((IElementController)screen.Page).Descendants().OfType<ProgressViewer>().First();
+            Assert.Equal(Color.White, ((IElementController)bar).Descendants().OfType<Label>().Single().TextColor);
         }
 
         [Fact]
