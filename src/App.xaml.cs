@@ -304,7 +304,7 @@ namespace meltetix
 
                     new Setter { Property = Button.TextColorProperty, Value = Color.White },
                     new Setter { Property = Button.FontSizeProperty, Value = 12 },
-                    new Setter { Property = View.MarginProperty, Value = "0,2,0,0" },
+                    new Setter { Property = View.MarginProperty, Value = new Thickness(0, 2, 0, 0) },
                     new Setter { Property = Button.CornerRadiusProperty, Value = 0 },
                     new Setter { Property = Button.BorderWidthProperty, Value = 2.0},
 
@@ -324,7 +324,7 @@ namespace meltetix
 
                     new Setter { Property = Button.TextColorProperty, Value = Color.White },
                     new Setter { Property = Button.FontSizeProperty, Value = 12 },
-                    new Setter { Property = View.MarginProperty, Value = "0,2,0,0" },
+                    new Setter { Property = View.MarginProperty, Value = new Thickness(0, 2, 0, 0) },
                     new Setter { Property = Button.CornerRadiusProperty, Value = 0 },
                     new Setter { Property = Button.BorderWidthProperty, Value = 2.0},
 
