@@ -29,11 +29,11 @@ namespace meltetix
         private bool _CheckListViewVisible = true;
         private bool _NoteViewVisible;
         private bool _TruckViewVisible;
-        public ICommand CheckListRefreshComand => new Command(() =>
+        public ICommand CheckListRefreshComand => new Command(async () =>
         {
             IsRefreshing = true;
-            LoadCheckList();
-            LoadTruckList();
+            await LoadCheckList();
+            await LoadTruckList();
             IsRefreshing = false;
         });
         public PopupCheckList()
@@ -163,7 +163,7 @@ namespace meltetix
             TruckViewVisible = false;
             NoteViewVisible = false;
         }
-        private async void LoadCheckList()
+        private async Task LoadCheckList()
         {
             try
             {
@@ -194,7 +194,7 @@ namespace meltetix
                 App.TrackError(e);
             }
         }
-        private async void LoadTruckList()
+        private async Task LoadTruckList()
         {
             try
             {
