@@ -217,8 +217,8 @@ namespace meltetix
                         App.Logout();
                     }
                 }
-                // Raised even on "No", so the other server toggle rebinds to the stored value.
-                OnPropertyChanged("CustomSrvChecked");
+                // Raised even on "No", so this toggle rebinds to the stored value.
+                OnPropertyChanged("Ims2Checked");
 
 
             }
@@ -252,7 +252,7 @@ namespace meltetix
                         App.Logout();
                     }
                 }
-                OnPropertyChanged("Ims2Checked");
+                OnPropertyChanged("CustomSrvChecked");
             }
             finally {
                 changing = false;
