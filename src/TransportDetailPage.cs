@@ -224,7 +224,7 @@ namespace meltetix
                     // Already upper case, so ToUpper leaves it unchanged.
                     return " COMPLETA ".ToUpper();
                 }
-                else if (TransportDetail.NextStates != null && TransportDetail.NextStates[0].CODE == EN_TRANSPORT_STATE.INC)
+                else if (TransportDetail.NextStates != null && TransportDetail.NextStates.Length > 0 && TransportDetail.NextStates[0].CODE == EN_TRANSPORT_STATE.INC)
                 {
                     return TransportDetail.TypeDescription;
                 }
