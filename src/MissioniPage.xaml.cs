@@ -83,10 +83,11 @@ namespace meltetix
                         // share it.
                         if (td.IDDrivingTruck != null && !result.Any(at => at.Equals(td.IDDrivingTruck, td.IDTrailerTruck)))
                         {
-                            // If the driving truck id is not in Trucks, drivingTruck is null and
-                            // the next line throws; the catch below returns the trucks gathered so
-                            // far.
+                            // A driving truck id not in Trucks (stale data) leaves this stop out
+                            // and goes on with the next.
                             var drivingTruck = Trucks.Where(t => t.IdTruck == td.IDDrivingTruck.Value)?.FirstOrDefault();
+                            if (drivingTruck == null)
+                                continue;
 
                             // This sets the flag on the shared TruckModel instance held in Trucks.
                             drivingTruck.IsDrivingTruck = true;
