@@ -14,6 +14,7 @@ namespace meltetix
 	public partial class HomePage : ContentPage
 	{
 		private readonly HomePageViewBinder _viewBinder;
+		private int _clockRun;
 
 		/// <summary>
 		/// The binder is created before BindingContext is set, and the gesture handlers capture it.
@@ -127,6 +128,7 @@ namespace meltetix
 		protected override async void OnAppearing()
 		{
 			base.OnAppearing();
+			int clockRun = ++_clockRun;
 			try
 			{
 				// Drops any subscription left from an earlier appearance, so the page never
@@ -152,15 +154,14 @@ namespace meltetix
 				});
 
 				// The clock ticks every 5 seconds, so the seconds shown can lag by up to that
-				// much. Returning true keeps the timer running, and each appearance starts another
-				// timer.
+				// much. Each appearance starts a timer that runs until the page disappears.
 				Device.StartTimer(new TimeSpan(0, 0, 5), delegate 
 				{
 					// The format gives 24-hour time, then day/month/year, e.g. "14:05:30 -
 					// 07/03/2024".
 					clock.Text = DateTime.Now.ToString("HH:mm:ss - dd/MM/yyyy");
 
-					return true;
+					return clockRun == _clockRun;
 
 				});
 
@@ -176,6 +177,7 @@ namespace meltetix
 		{
 			base.OnDisappearing();
 			MessagingCenter.Unsubscribe<string>(this, "RELOAD");
+			_clockRun++;
 		}
 
 		public void Reload()
