@@ -76,12 +76,12 @@ namespace meltetix
 
             LoadLocalData();
 
-            // Fires every minute and never stops, because the callback always returns true, so the
-            // elapsed time label stays current.
+            // Fires every minute while the page is in the navigation stack, so the elapsed time
+            // label stays current; once the page is closed the timer ends.
             Device.StartTimer(TimeSpan.FromMinutes(1), () =>
             {
                 OnPropertyChanged(nameof(ElapsedTime));
-                return true;
+                return _currentPage.Parent != null;
             });
         }
         #endregion
