@@ -132,10 +132,10 @@ namespace meltetix {
         /// </summary>
         public string EstimatedTimeForDetailsDone {
             get {
-                // Minutes are shown as hours and minutes with the "h" format, so the day part is
-                // dropped: 1500 minutes (25 h) shows as "1h 0m ".
+                // Minutes are shown as whole hours and minutes: 1500 minutes (25 h) shows as
+                // "25h 0m ".
                 if (_dataPresenter.EstimatedTimeForDetailsDone != null) {
-                    return TimeSpan.FromMinutes((int)_dataPresenter.EstimatedTimeForDetailsDone).ToString(@"h'h 'm'm '", CultureInfo.CurrentCulture);
+                    return string.Format("{0}h {1}m ", (int)_dataPresenter.EstimatedTimeForDetailsDone / 60, (int)_dataPresenter.EstimatedTimeForDetailsDone % 60);
                 }
                 // Null estimates show an empty string, so the label stays blank.
                 return "";
@@ -148,7 +148,7 @@ namespace meltetix {
         public string EstimatedTimeForDetailsToDo {
             get {
                 if (_dataPresenter.EstimatedTimeForDetailsToDo != null) {
-                    return TimeSpan.FromMinutes((int)_dataPresenter.EstimatedTimeForDetailsToDo).ToString(@"h'h 'm'm '", CultureInfo.CurrentCulture);
+                    return string.Format("{0}h {1}m ", (int)_dataPresenter.EstimatedTimeForDetailsToDo / 60, (int)_dataPresenter.EstimatedTimeForDetailsToDo % 60);
                 }
                 return "";
             }
@@ -160,7 +160,7 @@ namespace meltetix {
         public string TimeForDetailsDone {
             get {
                 if (_dataPresenter.TimeForDetailsDone != null) {
-                    return TimeSpan.FromMinutes((int)_dataPresenter.TimeForDetailsDone).ToString(@"h'h 'm'm '", CultureInfo.CurrentCulture);
+                    return string.Format("{0}h {1}m ", (int)_dataPresenter.TimeForDetailsDone / 60, (int)_dataPresenter.TimeForDetailsDone % 60);
                 }
                 return "";
             }
