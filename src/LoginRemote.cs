@@ -65,10 +65,10 @@ namespace meltetix
                 var requestUrl = Client.ParseUrl(loginResource + "/login");
 
                 // The header value is Base64 of "username:password". For example, "a" and "b" give
-                // "YTpi". Only ASCII bytes are encoded, so any non-ASCII character becomes "?"
-                // before encoding. A null loginVm throws a NullReferenceException here, which is
+                // "YTpi". The text is encoded as UTF-8, so accented letters reach the server as
+                // typed. A null loginVm throws a NullReferenceException here, which is
                 // reported as invalid data.
-                string apiUserEncoding = Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes(loginVm.Username + ":" + loginVm.Password));
+                string apiUserEncoding = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(loginVm.Username + ":" + loginVm.Password));
                 var headers = new Dictionary<string, string>()
                 {
                     { loginAuthHeaderKey, loginAuthHeaderPrefix + apiUserEncoding }

@@ -76,6 +76,15 @@ namespace meltetix.Tests
             }
         }
 
+        [Fact]
+        public void AccentedUserNameLogsIn()
+        {
+            lock (Data.SyncRoot)
+                Data.Users.Single(u => u.Username == "luca.bianchi").Username = "niccolò.bianchi";
+            Login("niccolò.bianchi", "5678");
+            Assert.Equal("Luca Bianchi", Until(s => s.PageType == "HomePage").Title);
+        }
+
         [Theory]
         [InlineData("", "", false, "Le credenziali inserite sono errate")]
         [InlineData("mario.rossi", "0000", false, "Le credenziali inserite sono errate")]
