@@ -47,7 +47,7 @@ namespace meltetix
                 // matching.
                 NJobsToDo = active.Count(a => a.IDDrivingTruck == IDDrivingTruck || (IDTrailerTruck.HasValue && a.IDTrailerTruck == IDTrailerTruck));
                 var l1 = active
-                    .Where(a => a.IDDrivingTruck == DrivingTruck.IdTruck && a.IdEmployee!=null)
+                    .Where(a => a.IDDrivingTruck == IDDrivingTruck && a.IdEmployee!=null)
                     .Select(t => t.IdEmployee.Value)
                     .ToList();
                 if (l1 != null) IDEmplyees.AddRange(l1);
@@ -56,7 +56,7 @@ namespace meltetix
             {
                 NJobsDone = archived.Count(a => a.IDDrivingTruck == IDDrivingTruck || (IDTrailerTruck.HasValue && a.IDTrailerTruck == IDTrailerTruck));
                 var l2 = archived
-                    .Where(a => a.IDDrivingTruck == DrivingTruck.IdTruck && a.IdEmployee != null)
+                    .Where(a => a.IDDrivingTruck == IDDrivingTruck && a.IdEmployee != null)
                     .Select(t => t.IdEmployee.Value)
                     .ToList();
                 if (l2 != null) IDEmplyees.AddRange(l2);

@@ -46,8 +46,8 @@ namespace meltetix {
                 var outcome = await RemoteDataManager.Instance.TransportDataService.GetMissionData(initialDateInt, endDateInt, true);
                 switch (outcome.Event) {
                     case OutcomeEvents.success:
-                        // Success with no active missions, or with no active trucks, calls neither
-                        // success nor error, so the busy indicator is not cleared.
+                        // Success with no active missions, or with no active trucks, is reported as
+                        // a generic error, which clears the busy indicator without an alert.
                         if (outcome.Element != null
                                 && outcome.Element.Missions != null
                                 && outcome.Element.Missions.HasActive) {
@@ -59,9 +59,11 @@ namespace meltetix {
                                 var activeTrucks = missionExt.ActiveTrucks.Select(t => new TruckExt(t, SessionManager.Instance.Employees));
                                 _presenter.LoadTrucksSuccess(new ObservableCollection<TruckExt>(activeTrucks)
                                                             , missionExt.PercentageDone);
+                                break;
                             }
 
                         }
+                        _presenter.LoadTrucksError(new MissionException(MissionException.Types.generic, "Nessuna missione in corso"));
                         break;
                     case OutcomeEvents.error:
                         _presenter.LoadTrucksError(outcome.Error);

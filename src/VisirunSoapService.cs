@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Threading.Tasks;
@@ -36,11 +37,11 @@ namespace meltetix
                         if (node["vehiclePlate"].InnerText == vehiclePlate)
                         {
                             latlon = new double[2];
-                            // The decimal point is swapped for a comma, so parsing relies on the
-                            // device culture using a comma separator. If parsing fails, the value
-                            // becomes 0 and is not flagged.
-                            double.TryParse(node["lat"].InnerText?.Replace('.', ','), out latlon[0]);
-                            double.TryParse(node["lon"].InnerText?.Replace('.', ','), out latlon[1]);
+                            // The service writes a decimal point, read with the invariant culture
+                            // whatever the device culture. If parsing fails, the value becomes 0
+                            // and is not flagged.
+                            double.TryParse(node["lat"].InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out latlon[0]);
+                            double.TryParse(node["lon"].InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out latlon[1]);
                             break;
                         }
                     }

@@ -116,19 +116,37 @@ namespace meltetix.Tests
         }
 
         [Theory]
-        [InlineData("GC789FG", true)]
-        [InlineData("XA234BC", true)]
-        [InlineData("gc789fg", false)]
-        [InlineData("ZZ000ZZ", false)]
-        public void VisirunReplyIsReadForTheExactPlateUnderTheAppCulture(string plate, bool known)
+        [InlineData("GC789FG", true, "it-IT")]
+        [InlineData("XA234BC", true, "it-IT")]
+        [InlineData("gc789fg", false, "it-IT")]
+        [InlineData("ZZ000ZZ", false, "it-IT")]
+        [InlineData("GC789FG", true, "en-US")]
+        public void VisirunReplyIsReadForTheExactPlateUnderTheDeviceCulture(string plate, bool known, string culture)
         {
-            var latlon = Phone.Ui.Invoke(() => VisirunSoapService.GetLocation(plate)).GetAwaiter().GetResult();
+            var latlon = Phone.Ui.Invoke(() =>
+            {
+                var appCulture = CultureInfo.CurrentCulture;
+                CultureInfo.CurrentCulture = new CultureInfo(culture);
+                try { return VisirunSoapService.GetLocation(plate); }
+                finally { CultureInfo.CurrentCulture = appCulture; }
+            }).GetAwaiter().GetResult();
             if (!known)
             {
                 Assert.Null(latlon);
                 return;
             }
             Assert.Equal(PositionOf(plate), new Xamarin.Forms.Maps.Position(latlon[0], latlon[1]).ToString());
+        }
+
+        [Fact]
+        public void FleetWithoutActiveJobsStopsBeingBusy()
+        {
+            lock (Data.SyncRoot)
+                Data.TransportDetails.Clear();
+            Home("admin", "9999");
+            Tap("Flotta");
+            var screen = Eventually.Shows(s => s.PageType == "TrucksPage" && !s.Page.IsBusy);
+            Assert.False(screen.Page.IsBusy, screen.Text);
         }
 
         [Theory]
@@ -168,6 +186,10 @@ namespace meltetix.Tests
             Assert.Equal((2, 0, 0.0), (solo.NJobsToDo, solo.NJobsDone, solo.PercentageDone));
             var finished = new Truck(new TruckModel { IdTruck = 1 }, null, null, archived);
             Assert.Equal(1.0, finished.PercentageDone);
+            // A trailer alone: its jobs count, and the crew of the jobs without a driving truck.
+            var trailer = new Truck(null, new TruckModel { IdTruck = 2 }, new List<TransportViewModel> { Job(null, 2, 11), Job(1, 2, 7) }, archived);
+            Assert.Equal((2, 0), (trailer.NJobsToDo, trailer.NJobsDone));
+            Assert.Equal(new[] { 11 }, trailer.IDEmplyees);
 
             var employees = new List<EmployeeModel>
             {
