@@ -30,9 +30,8 @@ namespace meltetix
             /// Used as the base address when no usable custom server is set and the Ims2 server is
             /// not selected. Unlike the Ims2 address this field is writable, and BaseApi reads it
             /// on every access, so code that assigns it changes the target of later requests.
-            /// BaseMediaPath is the exception: it is built once, when this struct's static fields
-            /// are first initialised, from whatever BaseApi returned at that moment. Later changes
-            /// to the settings or to this field do not reach BaseMediaPath.
+            /// BaseMediaPath is built from BaseApi on every access too, so it follows the same
+            /// changes.
             /// </summary>
             public static string BaseApiSystems = "https://app.backend.example";
 
@@ -44,7 +43,7 @@ namespace meltetix
             /// <summary>
             /// Base media items path.
             /// </summary>
-            public static readonly string BaseMediaPath = (BaseApi + BaseRequestApiPost);
+            public static string BaseMediaPath => (BaseApi + BaseRequestApiPost);
 
             /// <summary>
             /// Constant indicating that version 1.0.

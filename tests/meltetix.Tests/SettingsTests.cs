@@ -183,6 +183,7 @@ namespace meltetix.Tests
             Settings.CustomServerUrl = url;
             Settings.Ims2ServerSelected = ims2;
             Assert.Equal(expected, ClientConstants.BaseEndpoint.BaseApi);
+            Assert.Equal(expected + "/api/web", ClientConstants.BaseEndpoint.BaseMediaPath);
         }
     }
 }
