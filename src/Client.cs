@@ -169,8 +169,8 @@ namespace meltetix
 
         /// <summary>
         /// Builds a multipart upload of one file with the transport detail id and an optional note.
-        /// Any failure, such as a missing file, is swallowed and leaves the previous request in
-        /// place.
+        /// Any failure, such as a missing file, is thrown to the caller, so the previous request is
+        /// never sent in its place.
         /// </summary>
         public void PrepareMediaRequest(HttpMethod method, string urlResource, Dictionary<string, string> headerParams, TransportDetailMediaUploadModel body)
         {
@@ -210,7 +210,7 @@ namespace meltetix
             }
             catch (Exception)
             {
-               
+                throw;
             }
         }
 
@@ -260,10 +260,10 @@ namespace meltetix
         /// </summary>
         public static string ParseUrl(string resource) {
             // Appends the user id only when logged in; a resource that already has a query string
-            // gets a second "?".
+            // gets it after "&".
             if (SessionManager.Instance.IsUserLogged)
             {
-                resource += "?id_user=" + SessionManager.Instance.UserData?.IdUser;
+                resource += (resource.Contains("?") ? "&" : "?") + "id_user=" + SessionManager.Instance.UserData?.IdUser;
             }
             return resource;
         }
