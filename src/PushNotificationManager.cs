@@ -164,8 +164,8 @@ namespace meltetix
                         cleanList.Add(container);
                     }
                 }
-                // The file is rewritten only when at least one entry is kept.
-                if(cleanList != null && cleanList.Count > 0)
+                // The file is rewritten only when at least one entry is dropped.
+                if(cleanList.Count < list.NotificationList.Count)
                 {
                     list.NotificationList = cleanList;
                     String path = PushNotificationKeys.FilePath();

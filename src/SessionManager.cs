@@ -163,10 +163,10 @@ namespace meltetix
 
         public void MapTransportDetailStates(StateModelContainer states)
         {
-            // Keeps only states whose code has an order in StatesMap; states with a sub-state are
-            // then appended.
+            // Keeps only states whose code has an order in StatesMap; the other states with a
+            // sub-state are then appended.
             var filteredStates = states.States.Where(s => StatesMap.ContainsKey(s.CODE.Value)).ToList();
-            filteredStates.AddRange(states.States.Where(s => s.IdSubState != null));
+            filteredStates.AddRange(states.States.Where(s => s.IdSubState != null && !StatesMap.ContainsKey(s.CODE.Value)));
 
             foreach (var state in filteredStates)
             {

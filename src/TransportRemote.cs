@@ -216,7 +216,7 @@ namespace meltetix
         }
 
         /// <summary>
-        /// The idTransport parameter is not put in the request; the body is always empty.
+        /// The idTransport parameter is sent in the body.
         /// </summary>
         public async Task<Outcome<TransportModelContainer, TransportException>> GetTransport(int idTransport)
         {
@@ -229,7 +229,7 @@ namespace meltetix
                 };
 
                 var body = new Dictionary<string, int>
-                { };
+                { { "idTransport", idTransport } };
                 _client.PrepareRequest(method, url, headers, body);
 
                 var response = await _client.SendRequest();
@@ -726,8 +726,8 @@ namespace meltetix
         public async Task GetRoute()
         {
             var url = new Uri("https://api.openrouteservice.org");
-            // A new HttpClient is created on every call and is not disposed here.
-            var client = new HttpClient();
+            // A new HttpClient is created on every call and disposed when the call ends.
+            using var client = new HttpClient();
             var request = new HttpRequestMessage(HttpMethod.Post, "https://api.openrouteservice.org/v2/directions/driving-car?");
             request.Headers.Add("Authorization", "YOUR_OPENROUTESERVICE_API_KEY");
             // The coordinates are fixed pairs in longitude, latitude order as the route service
@@ -736,7 +736,7 @@ namespace meltetix
             request.Content = content;
             // The status and body are read but not returned, so callers only learn whether the
             // call threw.
-            var response = await client.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            using var response = await client.SendAsync(request, HttpCompletionOption.ResponseContentRead);
             var t = response.StatusCode;
             var ot = await response.Content.ReadAsStringAsync();
         }
