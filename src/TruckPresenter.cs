@@ -77,9 +77,14 @@ namespace meltetix
 
         public void ActionOpenVisirunPosition(TruckModel truck)
         {
+            // The binder passes DrivingTruck without checking it; a row without one has no plate.
+            if (truck == null)
+            {
+                OpenVisirunPositionError();
+                return;
+            }
             _view.IsBusy = true;
-            // Busy stays set until the interactor calls back with success or error. A null truck
-            // throws here.
+            // Busy stays set until the interactor calls back with success or error.
             Interactor.GetVisirunPosition(truck.Plate);
         }
 
