@@ -362,15 +362,31 @@ namespace meltetix
         }
         List<DataQueueRequest> LoadMediaListBK()
         {
-            var jSON = Preferences.Get("MediaList", null);
-            if (jSON != null) { return JsonConvert.DeserializeObject<List<DataQueueRequest>>(jSON); }
+            try
+            {
+                var jSON = Preferences.Get("MediaList", null);
+                if (jSON != null) { return JsonConvert.DeserializeObject<List<DataQueueRequest>>(jSON); }
+            }
+            catch (Exception e)
+            {
+                try { Preferences.Remove("MediaList"); } catch { }
+                App.TrackError(e);
+            }
             return null;
 
         }
         MissionViewModel LoadMissionBK()
         {
-            var jSON = Preferences.Get(nameof(Mission), null);
-            if (jSON != null) { return JsonConvert.DeserializeObject<MissionViewModel>(jSON); }
+            try
+            {
+                var jSON = Preferences.Get(nameof(Mission), null);
+                if (jSON != null) { return JsonConvert.DeserializeObject<MissionViewModel>(jSON); }
+            }
+            catch (Exception e)
+            {
+                try { Preferences.Remove(nameof(Mission)); } catch { }
+                App.TrackError(e);
+            }
             return null;
 
         }

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
 using System.Linq;
 using meltetix.Host;
 using Newtonsoft.Json;
@@ -88,6 +90,18 @@ namespace meltetix.Tests
             Until(() => dhm.NDataToSend == 0);
             Assert.Equal(OutcomeEvents.success, Refresh(dhm).Event);
             Assert.Equal(4, History(202).Single().IdState);
+        }
+
+        [Fact]
+        public void UnreadableStoredMediaListAndMissionAreDroppedAtStart()
+        {
+            SignIn();
+            // Left by an older build: a media entry of a model this one lacks, a mission of another shape.
+            Preferences.Set("MediaList", "[{\"Data\":{\"$type\":\"meltetix.OldMediaModel, meltetix\"},\"ID\":202}]");
+            Preferences.Set("Mission", "{\"IdUser\":101,\"Active\":\"oggi\"}");
+            Phone.StartApp();
+            Until(() => Screen.Read().Find("MISSIONE | (12/2)") != null);
+            Assert.Null(Preferences.Get("MediaList", null));
         }
 
         [Fact]
