@@ -1509,6 +1509,7 @@ namespace meltetix
                                     case OutcomeEvents.error:
                                         refRequest.SetError(response.Error);
                                         App.TrackActivity("MEDIA NOT SENT", "ERR - IdTransportDetail:" + tdmodel.IdTransportDetail, "SendMedia");
+                                        refRequest.State = EN_DATAQUEUE_REQUEST_STATE.TOSEND; //provo a riinviare
                                         break;
                                 }
                                 break;

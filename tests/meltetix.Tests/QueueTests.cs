@@ -93,6 +93,29 @@ namespace meltetix.Tests
         }
 
         [Fact]
+        public void RefusedPhotoStaysQueuedAndIsSentAgain()
+        {
+            SignIn();
+            Dictionary<string, int> tokens;
+            lock (Data.SyncRoot)
+                tokens = new Dictionary<string, int>(Data.Tokens);
+            Data.RevokeTokens();
+            var file = Path.Combine(DataDir, "photo.png");
+            File.WriteAllBytes(file, Png);
+            var info = new ChangeStateInfoViewModel { Pictures = new ObservableCollection<string> { file } };
+            var dhm = DataHandlerManager.Instance;
+            Phone.Ui.Invoke(() => dhm.ChangeTransportDetailState(202, info, 4, null));
+            Until(() => { lock (Data.SyncRoot) return Data.Requests.Any(r => r.Path.Contains("/media") && r.Status == 401); });
+
+            lock (Data.SyncRoot)
+                foreach (var token in tokens)
+                    Data.Tokens[token.Key] = token.Value;
+            Refresh(dhm);
+            Until(() => Media(202).Count == 1);
+            Assert.Equal(Png, File.ReadAllBytes(Media(202).Single().FilePath));
+        }
+
+        [Fact]
         public void UnreadableStoredMediaListAndMissionAreDroppedAtStart()
         {
             SignIn();
