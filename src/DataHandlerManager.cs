@@ -665,6 +665,7 @@ namespace meltetix
                     {
                         transportDetail.IDState = idSubState;
                     }
+                    transportDetail.IDSubState = idSubState;
                     transportDetail.StateDate = mdate;
                     transportDetail.StateTime = mtime;
 
@@ -682,6 +683,7 @@ namespace meltetix
                         {
                             transportDetailArchive.IDState = idSubState;
                         }
+                        transportDetailArchive.IDSubState = idSubState;
                         transportDetailArchive.StateDate = mdate;
                         transportDetailArchive.StateTime = mtime;
 
@@ -705,11 +707,11 @@ namespace meltetix
             }
             if (transportVm != null)
             {
-                await RemoveLastTransportDetailState_Remote(transportVm).ConfigureAwait(false);
+                await RemoveLastTransportDetailState_Remote(transportVm, newIdState).ConfigureAwait(false);
             }
         }
 
-        private async Task RemoveLastTransportDetailState_Remote(TransportViewModel transportVM)
+        private async Task RemoveLastTransportDetailState_Remote(TransportViewModel transportVM, int newIdState)
         {
             try
             {
@@ -729,9 +731,9 @@ namespace meltetix
                     }
                 }
 
-                // IDState.Value is the sub-state when one was given, since it replaced newIdState
-                // above.
-                TransportDetailStateRemoveModel tsmodel = new TransportDetailStateRemoveModel(transportVM.IDTransportDetail, transportVM.IDState.Value, transportVM.IDSubState, SessionManager.Instance.UserData.IdUser, transportVM.StateDate, transportVM.StateTime)
+                // The state sent is newIdState: IDState holds the sub-state when one was given, and
+                // IDSubState is the one passed.
+                TransportDetailStateRemoveModel tsmodel = new TransportDetailStateRemoveModel(transportVM.IDTransportDetail, newIdState, transportVM.IDSubState, SessionManager.Instance.UserData.IdUser, transportVM.StateDate, transportVM.StateTime)
                 {
                     Timestamp = (transportVM.StateDate.ToDate() is null) ? DateTimeOffset.UtcNow.ToUnixTimeSeconds() : transportVM.StateDate.ToDate().Value.Date.Add(transportVM.StateTime.FromStringToTime().TimeOfDay).ToUnixTimestamp(),
                     Latitude = position != null ? position?.Latitude.ToString() : "0",

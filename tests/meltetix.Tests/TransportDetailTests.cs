@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using meltetix.Host;
 using Xamarin.Forms;
@@ -72,6 +73,32 @@ namespace meltetix.Tests
             Until(() => History("remove").Any(h => h.IdTransportDetail == 202 && h.IdState == 3));
             lock (Data.SyncRoot)
                 Assert.Equal(3, ServerDetail(202).IdState);
+        }
+
+        [Fact]
+        public void UndoOfAClosingWithAReasonSendsTheStateGoneBackTo()
+        {
+            lock (Data.SyncRoot)
+            {
+                ServerDetail(202).IdState = 6;
+                ServerDetail(202).IdSubState = 11;
+                ServerDetail(202).StateDate = DateTime.Today.ToString("yyyyMMdd");
+                ServerDetail(202).StateTime = "235959";
+            }
+            // A closed detail counts its media: the folder the app makes once per process.
+            Directory.CreateDirectory(Path.Combine(DataDir, "Documents", "MEDIA"));
+            OpenMissionList();
+            var screen = Tap("COMPLETATE (3)");
+            screen = Run("tap " + Row(screen, "Congressi Torino").Number);
+            Assert.True(screen.Shows("Completato con problemi - Merce danneggiata"));
+
+            Tap("ANNULLA");
+            screen = Run("answer Si");
+            Assert.True(screen.Shows("Iniziato"));
+            Assert.False(screen.Shows("Merce danneggiata"));
+            Until(() => History("remove").Any(h => h.IdTransportDetail == 202));
+            Assert.Equal(4, History("remove").Single().IdState);
+            Assert.Null(History("remove").Single().IdSubState);
         }
 
         [Theory]
