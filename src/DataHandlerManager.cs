@@ -1887,7 +1887,7 @@ namespace meltetix
                         t.PairedLocationFullAdress = loc.FullAddress;
                     }
                     string locTitle = "";
-                    if (!string.IsNullOrEmpty(t.Rental) && t.Rental.Equals("1"))
+                    if (!string.IsNullOrEmpty(transport.Rental) && transport.Rental.Equals("1"))
                     {
                         locTitle = t.Type == EN_TRANSPORT_TYPE.C ? "Fine" : "Inizio";
                     }

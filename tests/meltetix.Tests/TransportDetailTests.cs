@@ -136,6 +136,15 @@ namespace meltetix.Tests
         }
 
         [Fact]
+        public void GroupOfRentalsTitlesEachPairedLocationAsRentals()
+        {
+            lock (Data.SyncRoot)
+                Data.Transports.Where(t => t.IdTransport == 5 || t.IdTransport == 6).ToList().ForEach(t => t.Rental = "1");
+            var screen = OpenDetail("165 Km");
+            Assert.Equal(new[] { "Inizio", "Inizio" }, Binder(screen).TransportDetail.GroupedTransportDetails.Select(e => e.PairedLocation.DescriptionTitle));
+        }
+
+        [Fact]
         public void StartedDetailOpensTheStatePage()
         {
             var screen = OpenDetail("Congressi Torino");
