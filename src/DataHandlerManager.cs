@@ -1949,11 +1949,14 @@ namespace meltetix
             if (connectedTd != null)
             {
                 LocationModel l = locations.FirstOrDefault(l => l.IdLocation == connectedTd.IdLocation);
-                location.Code = l.Code;
-                location.Name = l.Name;
-                location.Nick = l.Nick;
-                location.FullAddress = l.FullAddress;
-                location.DescriptionTitle = "località";
+                if (l != null)
+                {
+                    location.Code = l.Code;
+                    location.Name = l.Name;
+                    location.Nick = l.Nick;
+                    location.FullAddress = l.FullAddress;
+                    location.DescriptionTitle = "località";
+                }
             }
             else if (ctds != null) //altrimenti la prendo nelle connesse
             {
@@ -2012,7 +2015,7 @@ namespace meltetix
                     CustomerModel customer = missionData.Generic.Customers.FirstOrDefault(c => c.IdCustomer == transport.IdCustomer);
                     // The paired row is searched in the active or the archived section, matching
                     // isActive.
-                    LocationViewModel loc = GetPairedLocation(gtd, isActive ? missionData.Active?.TransportDetails : missionData.Archived?.TransportDetails, missionData.Connected.TransportDetails, missionData.Generic.Locations);
+                    LocationViewModel loc = GetPairedLocation(gtd, isActive ? missionData.Active?.TransportDetails : missionData.Archived?.TransportDetails, missionData.Connected?.TransportDetails, missionData.Generic.Locations);
 
                     groupDetails.Add(new GroupDetailViewModel()
                     {
