@@ -1331,20 +1331,26 @@ namespace meltetix
             try
             {
                 AddToLog(0, "SendAll IsTimerCalling:" + IsTimerCalling.ToString() + " IsTimerRunning:" + IsTimerRunning.ToString() + " IsDataMediaToSend:" + IsDataMediaToSend.ToString());
-                // Data goes first, then media, then reports. Each one works on a copy, so requests
-                // added during the pass wait for the next one.
+                // Data goes first, then media, then reports. Each one works on a copy, taken under
+                // lockQueues, so requests added during the pass wait for the next one.
                 if (IsDataToSend)
                 {
-                    await SendData(new Queue<DataQueueRequest>(DataQueue), ct).ConfigureAwait(false);
+                    Queue<DataQueueRequest> dataQueueToSend;
+                    lock (lockQueues) { dataQueueToSend = new Queue<DataQueueRequest>(DataQueue); }
+                    await SendData(dataQueueToSend, ct).ConfigureAwait(false);
                 }
                 if (IsMediaToSend)
                 {
-                    await SendMedia(new List<DataQueueRequest>(MediaQueue), ct).ConfigureAwait(false);
+                    List<DataQueueRequest> mediaListToSend;
+                    lock (lockQueues) { mediaListToSend = new List<DataQueueRequest>(MediaQueue); }
+                    await SendMedia(mediaListToSend, ct).ConfigureAwait(false);
                 }
 
                 if (IsReportToSend)
                 {
-                    await SendReport(new Queue<DataQueueRequest>(ReportsQueue), ct).ConfigureAwait(false);
+                    Queue<DataQueueRequest> reportQueueToSend;
+                    lock (lockQueues) { reportQueueToSend = new Queue<DataQueueRequest>(ReportsQueue); }
+                    await SendReport(reportQueueToSend, ct).ConfigureAwait(false);
                 }
             }
             catch (Exception e)
@@ -1372,7 +1378,8 @@ namespace meltetix
                     Outcome<TransportDetailStateUpdateResponse, TransportException> response;
 
                     // se stato su richiesta diverso da nella queue 
-                    var refRequest = DataQueue.Where(r => r.RequestID == request.RequestID)?.FirstOrDefault();
+                    DataQueueRequest refRequest;
+                    lock (lockQueues) { refRequest = DataQueue.Where(r => r.RequestID == request.RequestID)?.FirstOrDefault(); }
                     if (refRequest is null) { continue; }
 
 
@@ -1490,7 +1497,8 @@ namespace meltetix
                 foreach (var request in mediaListToSend)
                 {
                     // stoppo se stato su richiesta diverso da nella queue
-                    var refRequest = MediaQueue.Where(r => r.RequestID == request.RequestID)?.FirstOrDefault();
+                    DataQueueRequest refRequest;
+                    lock (lockQueues) { refRequest = MediaQueue.Where(r => r.RequestID == request.RequestID)?.FirstOrDefault(); }
                     // The loop stops at the first entry not in TOSEND, so the media after it wait
                     // until a later pass.
                     if (refRequest is null || refRequest.State != EN_DATAQUEUE_REQUEST_STATE.TOSEND) { break; }
@@ -1555,7 +1563,8 @@ namespace meltetix
                 {
                     var request = reportQueueToSend.Dequeue();
                     // stoppo se stato su richiesta diverso da nella queue
-                    var refRequest = ReportsQueue.Where(r => r.RequestID == request.RequestID)?.FirstOrDefault();
+                    DataQueueRequest refRequest;
+                    lock (lockQueues) { refRequest = ReportsQueue.Where(r => r.RequestID == request.RequestID)?.FirstOrDefault(); }
                     if (refRequest is null) 
                     { 
                         App.TrackError(new Exception("Rif request non trovato ID:" + request?.ID + " ST:" + request?.State + " nToSend after:" + reportQueueToSend.Count + " OBJ:" + request?.ToString() + " OBJ.ACT:"+request?.Action), "DataHandlerManager.SendData", "Time", DateTime.Now.ToString("dd/MM/yy HH:mm"));
