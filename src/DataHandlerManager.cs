@@ -362,15 +362,31 @@ namespace meltetix
         }
         List<DataQueueRequest> LoadMediaListBK()
         {
-            var jSON = Preferences.Get("MediaList", null);
-            if (jSON != null) { return JsonConvert.DeserializeObject<List<DataQueueRequest>>(jSON); }
+            try
+            {
+                var jSON = Preferences.Get("MediaList", null);
+                if (jSON != null) { return JsonConvert.DeserializeObject<List<DataQueueRequest>>(jSON); }
+            }
+            catch (Exception e)
+            {
+                try { Preferences.Remove("MediaList"); } catch { }
+                App.TrackError(e);
+            }
             return null;
 
         }
         MissionViewModel LoadMissionBK()
         {
-            var jSON = Preferences.Get(nameof(Mission), null);
-            if (jSON != null) { return JsonConvert.DeserializeObject<MissionViewModel>(jSON); }
+            try
+            {
+                var jSON = Preferences.Get(nameof(Mission), null);
+                if (jSON != null) { return JsonConvert.DeserializeObject<MissionViewModel>(jSON); }
+            }
+            catch (Exception e)
+            {
+                try { Preferences.Remove(nameof(Mission)); } catch { }
+                App.TrackError(e);
+            }
             return null;
 
         }
@@ -649,6 +665,7 @@ namespace meltetix
                     {
                         transportDetail.IDState = idSubState;
                     }
+                    transportDetail.IDSubState = idSubState;
                     transportDetail.StateDate = mdate;
                     transportDetail.StateTime = mtime;
 
@@ -666,6 +683,7 @@ namespace meltetix
                         {
                             transportDetailArchive.IDState = idSubState;
                         }
+                        transportDetailArchive.IDSubState = idSubState;
                         transportDetailArchive.StateDate = mdate;
                         transportDetailArchive.StateTime = mtime;
 
@@ -689,11 +707,11 @@ namespace meltetix
             }
             if (transportVm != null)
             {
-                await RemoveLastTransportDetailState_Remote(transportVm).ConfigureAwait(false);
+                await RemoveLastTransportDetailState_Remote(transportVm, newIdState).ConfigureAwait(false);
             }
         }
 
-        private async Task RemoveLastTransportDetailState_Remote(TransportViewModel transportVM)
+        private async Task RemoveLastTransportDetailState_Remote(TransportViewModel transportVM, int newIdState)
         {
             try
             {
@@ -713,9 +731,9 @@ namespace meltetix
                     }
                 }
 
-                // IDState.Value is the sub-state when one was given, since it replaced newIdState
-                // above.
-                TransportDetailStateRemoveModel tsmodel = new TransportDetailStateRemoveModel(transportVM.IDTransportDetail, transportVM.IDState.Value, transportVM.IDSubState, SessionManager.Instance.UserData.IdUser, transportVM.StateDate, transportVM.StateTime)
+                // The state sent is newIdState: IDState holds the sub-state when one was given, and
+                // IDSubState is the one passed.
+                TransportDetailStateRemoveModel tsmodel = new TransportDetailStateRemoveModel(transportVM.IDTransportDetail, newIdState, transportVM.IDSubState, SessionManager.Instance.UserData.IdUser, transportVM.StateDate, transportVM.StateTime)
                 {
                     Timestamp = (transportVM.StateDate.ToDate() is null) ? DateTimeOffset.UtcNow.ToUnixTimeSeconds() : transportVM.StateDate.ToDate().Value.Date.Add(transportVM.StateTime.FromStringToTime().TimeOfDay).ToUnixTimestamp(),
                     Latitude = position != null ? position?.Latitude.ToString() : "0",
@@ -1313,20 +1331,26 @@ namespace meltetix
             try
             {
                 AddToLog(0, "SendAll IsTimerCalling:" + IsTimerCalling.ToString() + " IsTimerRunning:" + IsTimerRunning.ToString() + " IsDataMediaToSend:" + IsDataMediaToSend.ToString());
-                // Data goes first, then media, then reports. Each one works on a copy, so requests
-                // added during the pass wait for the next one.
+                // Data goes first, then media, then reports. Each one works on a copy, taken under
+                // lockQueues, so requests added during the pass wait for the next one.
                 if (IsDataToSend)
                 {
-                    await SendData(new Queue<DataQueueRequest>(DataQueue), ct).ConfigureAwait(false);
+                    Queue<DataQueueRequest> dataQueueToSend;
+                    lock (lockQueues) { dataQueueToSend = new Queue<DataQueueRequest>(DataQueue); }
+                    await SendData(dataQueueToSend, ct).ConfigureAwait(false);
                 }
                 if (IsMediaToSend)
                 {
-                    await SendMedia(new List<DataQueueRequest>(MediaQueue), ct).ConfigureAwait(false);
+                    List<DataQueueRequest> mediaListToSend;
+                    lock (lockQueues) { mediaListToSend = new List<DataQueueRequest>(MediaQueue); }
+                    await SendMedia(mediaListToSend, ct).ConfigureAwait(false);
                 }
 
                 if (IsReportToSend)
                 {
-                    await SendReport(new Queue<DataQueueRequest>(ReportsQueue), ct).ConfigureAwait(false);
+                    Queue<DataQueueRequest> reportQueueToSend;
+                    lock (lockQueues) { reportQueueToSend = new Queue<DataQueueRequest>(ReportsQueue); }
+                    await SendReport(reportQueueToSend, ct).ConfigureAwait(false);
                 }
             }
             catch (Exception e)
@@ -1354,7 +1378,8 @@ namespace meltetix
                     Outcome<TransportDetailStateUpdateResponse, TransportException> response;
 
                     // se stato su richiesta diverso da nella queue 
-                    var refRequest = DataQueue.Where(r => r.RequestID == request.RequestID)?.FirstOrDefault();
+                    DataQueueRequest refRequest;
+                    lock (lockQueues) { refRequest = DataQueue.Where(r => r.RequestID == request.RequestID)?.FirstOrDefault(); }
                     if (refRequest is null) { continue; }
 
 
@@ -1472,7 +1497,8 @@ namespace meltetix
                 foreach (var request in mediaListToSend)
                 {
                     // stoppo se stato su richiesta diverso da nella queue
-                    var refRequest = MediaQueue.Where(r => r.RequestID == request.RequestID)?.FirstOrDefault();
+                    DataQueueRequest refRequest;
+                    lock (lockQueues) { refRequest = MediaQueue.Where(r => r.RequestID == request.RequestID)?.FirstOrDefault(); }
                     // The loop stops at the first entry not in TOSEND, so the media after it wait
                     // until a later pass.
                     if (refRequest is null || refRequest.State != EN_DATAQUEUE_REQUEST_STATE.TOSEND) { break; }
@@ -1493,6 +1519,7 @@ namespace meltetix
                                     case OutcomeEvents.error:
                                         refRequest.SetError(response.Error);
                                         App.TrackActivity("MEDIA NOT SENT", "ERR - IdTransportDetail:" + tdmodel.IdTransportDetail, "SendMedia");
+                                        refRequest.State = EN_DATAQUEUE_REQUEST_STATE.TOSEND; //provo a riinviare
                                         break;
                                 }
                                 break;
@@ -1536,7 +1563,8 @@ namespace meltetix
                 {
                     var request = reportQueueToSend.Dequeue();
                     // stoppo se stato su richiesta diverso da nella queue
-                    var refRequest = ReportsQueue.Where(r => r.RequestID == request.RequestID)?.FirstOrDefault();
+                    DataQueueRequest refRequest;
+                    lock (lockQueues) { refRequest = ReportsQueue.Where(r => r.RequestID == request.RequestID)?.FirstOrDefault(); }
                     if (refRequest is null) 
                     { 
                         App.TrackError(new Exception("Rif request non trovato ID:" + request?.ID + " ST:" + request?.State + " nToSend after:" + reportQueueToSend.Count + " OBJ:" + request?.ToString() + " OBJ.ACT:"+request?.Action), "DataHandlerManager.SendData", "Time", DateTime.Now.ToString("dd/MM/yy HH:mm"));
@@ -1868,7 +1896,7 @@ namespace meltetix
                         t.PairedLocationFullAdress = loc.FullAddress;
                     }
                     string locTitle = "";
-                    if (!string.IsNullOrEmpty(t.Rental) && t.Rental.Equals("1"))
+                    if (!string.IsNullOrEmpty(transport.Rental) && transport.Rental.Equals("1"))
                     {
                         locTitle = t.Type == EN_TRANSPORT_TYPE.C ? "Fine" : "Inizio";
                     }
@@ -1930,11 +1958,14 @@ namespace meltetix
             if (connectedTd != null)
             {
                 LocationModel l = locations.FirstOrDefault(l => l.IdLocation == connectedTd.IdLocation);
-                location.Code = l.Code;
-                location.Name = l.Name;
-                location.Nick = l.Nick;
-                location.FullAddress = l.FullAddress;
-                location.DescriptionTitle = "località";
+                if (l != null)
+                {
+                    location.Code = l.Code;
+                    location.Name = l.Name;
+                    location.Nick = l.Nick;
+                    location.FullAddress = l.FullAddress;
+                    location.DescriptionTitle = "località";
+                }
             }
             else if (ctds != null) //altrimenti la prendo nelle connesse
             {
@@ -1993,7 +2024,7 @@ namespace meltetix
                     CustomerModel customer = missionData.Generic.Customers.FirstOrDefault(c => c.IdCustomer == transport.IdCustomer);
                     // The paired row is searched in the active or the archived section, matching
                     // isActive.
-                    LocationViewModel loc = GetPairedLocation(gtd, isActive ? missionData.Active?.TransportDetails : missionData.Archived?.TransportDetails, missionData.Connected.TransportDetails, missionData.Generic.Locations);
+                    LocationViewModel loc = GetPairedLocation(gtd, isActive ? missionData.Active?.TransportDetails : missionData.Archived?.TransportDetails, missionData.Connected?.TransportDetails, missionData.Generic.Locations);
 
                     groupDetails.Add(new GroupDetailViewModel()
                     {

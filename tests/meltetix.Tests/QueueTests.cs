@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
 using System.Linq;
 using meltetix.Host;
 using Newtonsoft.Json;
@@ -88,6 +90,41 @@ namespace meltetix.Tests
             Until(() => dhm.NDataToSend == 0);
             Assert.Equal(OutcomeEvents.success, Refresh(dhm).Event);
             Assert.Equal(4, History(202).Single().IdState);
+        }
+
+        [Fact]
+        public void RefusedPhotoStaysQueuedAndIsSentAgain()
+        {
+            SignIn();
+            Dictionary<string, int> tokens;
+            lock (Data.SyncRoot)
+                tokens = new Dictionary<string, int>(Data.Tokens);
+            Data.RevokeTokens();
+            var file = Path.Combine(DataDir, "photo.png");
+            File.WriteAllBytes(file, Png);
+            var info = new ChangeStateInfoViewModel { Pictures = new ObservableCollection<string> { file } };
+            var dhm = DataHandlerManager.Instance;
+            Phone.Ui.Invoke(() => dhm.ChangeTransportDetailState(202, info, 4, null));
+            Until(() => { lock (Data.SyncRoot) return Data.Requests.Any(r => r.Path.Contains("/media") && r.Status == 401); });
+
+            lock (Data.SyncRoot)
+                foreach (var token in tokens)
+                    Data.Tokens[token.Key] = token.Value;
+            Refresh(dhm);
+            Until(() => Media(202).Count == 1);
+            Assert.Equal(Png, File.ReadAllBytes(Media(202).Single().FilePath));
+        }
+
+        [Fact]
+        public void UnreadableStoredMediaListAndMissionAreDroppedAtStart()
+        {
+            SignIn();
+            // Left by an older build: a media entry of a model this one lacks, a mission of another shape.
+            Preferences.Set("MediaList", "[{\"Data\":{\"$type\":\"meltetix.OldMediaModel, meltetix\"},\"ID\":202}]");
+            Preferences.Set("Mission", "{\"IdUser\":101,\"Active\":\"oggi\"}");
+            Phone.StartApp();
+            Until(() => Screen.Read().Find("MISSIONE | (12/2)") != null);
+            Assert.Null(Preferences.Get("MediaList", null));
         }
 
         [Fact]

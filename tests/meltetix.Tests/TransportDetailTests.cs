@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using meltetix.Host;
 using Xamarin.Forms;
@@ -74,6 +75,32 @@ namespace meltetix.Tests
                 Assert.Equal(3, ServerDetail(202).IdState);
         }
 
+        [Fact]
+        public void UndoOfAClosingWithAReasonSendsTheStateGoneBackTo()
+        {
+            lock (Data.SyncRoot)
+            {
+                ServerDetail(202).IdState = 6;
+                ServerDetail(202).IdSubState = 11;
+                ServerDetail(202).StateDate = DateTime.Today.ToString("yyyyMMdd");
+                ServerDetail(202).StateTime = "235959";
+            }
+            // A closed detail counts its media: the folder the app makes once per process.
+            Directory.CreateDirectory(Path.Combine(DataDir, "Documents", "MEDIA"));
+            OpenMissionList();
+            var screen = Tap("COMPLETATE (3)");
+            screen = Run("tap " + Row(screen, "Congressi Torino").Number);
+            Assert.True(screen.Shows("Completato con problemi - Merce danneggiata"));
+
+            Tap("ANNULLA");
+            screen = Run("answer Si");
+            Assert.True(screen.Shows("Iniziato"));
+            Assert.False(screen.Shows("Merce danneggiata"));
+            Until(() => History("remove").Any(h => h.IdTransportDetail == 202));
+            Assert.Equal(4, History("remove").Single().IdState);
+            Assert.Null(History("remove").Single().IdSubState);
+        }
+
         [Theory]
         [InlineData("120 Km | FA123BC", "PRESA VISIONE", "", "Letto")]        // PIAMOD: read
         [InlineData("Congressi Torino", "SCARICO", "Si", "Iniziato")]         // LET: started after the question
@@ -106,6 +133,15 @@ namespace meltetix.Tests
             Assert.NotEqual("TransportDetailPage", screen.PageType);
             Until(() => History("insert").Any(h => h.IdTransportDetail == 401 && h.IdState == 5));
             Assert.Contains(DataHandlerManager.Instance.Mission.Archived, t => t.IDTransportDetail == 401);
+        }
+
+        [Fact]
+        public void GroupOfRentalsTitlesEachPairedLocationAsRentals()
+        {
+            lock (Data.SyncRoot)
+                Data.Transports.Where(t => t.IdTransport == 5 || t.IdTransport == 6).ToList().ForEach(t => t.Rental = "1");
+            var screen = OpenDetail("165 Km");
+            Assert.Equal(new[] { "Inizio", "Inizio" }, Binder(screen).TransportDetail.GroupedTransportDetails.Select(e => e.PairedLocation.DescriptionTitle));
         }
 
         [Fact]
