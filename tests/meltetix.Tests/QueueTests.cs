@@ -68,23 +68,35 @@ namespace meltetix.Tests
             Phone.Ui.Invoke(() => before.CleanAll());
         }
 
-        [Fact]
-        public void RefusedStateChangeStaysQueuedBlocksTheRefreshAndIsRetried()
+        /// <summary>The server refuses the session from now on; returns its tokens for RestoreSession.</summary>
+        Dictionary<string, int> RevokeSession()
         {
-            SignIn();
             Dictionary<string, int> tokens;
             lock (Data.SyncRoot)
                 tokens = new Dictionary<string, int>(Data.Tokens);
             Data.RevokeTokens();
+            return tokens;
+        }
+
+        void RestoreSession(Dictionary<string, int> tokens)
+        {
+            lock (Data.SyncRoot)
+                foreach (var token in tokens)
+                    Data.Tokens[token.Key] = token.Value;
+        }
+
+        [Fact]
+        public void RefusedStateChangeStaysQueuedBlocksTheRefreshAndIsRetried()
+        {
+            SignIn();
+            var tokens = RevokeSession();
             var dhm = DataHandlerManager.Instance;
             Phone.Ui.Invoke(() => dhm.ChangeTransportDetailState(202, null, 4, null));
             Until(() => { lock (Data.SyncRoot) return Data.Requests.Any(r => r.Path.EndsWith("/insert") && r.Status == 401); });
             Assert.Equal(1, dhm.NDataToSend);
             Assert.Equal(MissionException.Types.queuedRequests, Refresh(dhm).Error.Type);
 
-            lock (Data.SyncRoot)
-                foreach (var token in tokens)
-                    Data.Tokens[token.Key] = token.Value;
+            RestoreSession(tokens);
             // The refresh sends the queue first (it still refuses while the send is under way).
             Refresh(dhm);
             Until(() => dhm.NDataToSend == 0);
@@ -96,10 +108,7 @@ namespace meltetix.Tests
         public void RefusedPhotoStaysQueuedAndIsSentAgain()
         {
             SignIn();
-            Dictionary<string, int> tokens;
-            lock (Data.SyncRoot)
-                tokens = new Dictionary<string, int>(Data.Tokens);
-            Data.RevokeTokens();
+            var tokens = RevokeSession();
             var file = Path.Combine(DataDir, "photo.png");
             File.WriteAllBytes(file, Png);
             var info = new ChangeStateInfoViewModel { Pictures = new ObservableCollection<string> { file } };
@@ -107,9 +116,7 @@ namespace meltetix.Tests
             Phone.Ui.Invoke(() => dhm.ChangeTransportDetailState(202, info, 4, null));
             Until(() => { lock (Data.SyncRoot) return Data.Requests.Any(r => r.Path.Contains("/media") && r.Status == 401); });
 
-            lock (Data.SyncRoot)
-                foreach (var token in tokens)
-                    Data.Tokens[token.Key] = token.Value;
+            RestoreSession(tokens);
             Refresh(dhm);
             Until(() => Media(202).Count == 1);
             Assert.Equal(Png, File.ReadAllBytes(Media(202).Single().FilePath));
