@@ -108,8 +108,7 @@ namespace meltetix
                 {
                     // Sum of Duration over the active rows that have one: 30, null and 45 give 75.
                     // Null when there are no active rows.
-                    var nMinTot = Mission.Active.Where(td => td.Duration.HasValue).Sum(td => td.Duration);
-                    return nMinTot;
+                    return Mission.Active.Where(td => td.Duration.HasValue).Sum(td => td.Duration);
                 }
                 return null;
             }
@@ -121,8 +120,7 @@ namespace meltetix
             {
                 if (HasMissionArchived)
                 {
-                    var nMinTot = Mission.Archived.Where(td => td.Duration.HasValue).Sum(td => td.Duration);
-                    return nMinTot;
+                    return Mission.Archived.Where(td => td.Duration.HasValue).Sum(td => td.Duration);
                 }
                 return null;
             }
@@ -136,8 +134,7 @@ namespace meltetix
                 {
                     // A row counts only when Duration has a value, and Duration2 is what gets
                     // summed for it.
-                    var nMinTot = Mission.Archived.Where(td => td.Duration.HasValue).Sum(td => td.Duration2);
-                    return nMinTot;
+                    return Mission.Archived.Where(td => td.Duration.HasValue).Sum(td => td.Duration2);
                 }
                 return null;
             }
@@ -200,8 +197,7 @@ namespace meltetix
                 {
                     case EN_DATAQUEUE_REQUEST_ACTION.CHANGESTATE:
                         var tds = (TransportDetailStateUpdateModel)r.Data;
-                        var state = SessionManager.GetStateCode(tds.IdState);
-                        tdsQueued = new TransportDetailStateQueueModel(tds.IdTransportDetail, state.Value, tds.Date, tds.Time);
+                        tdsQueued = new TransportDetailStateQueueModel(tds.IdTransportDetail, SessionManager.GetStateCode(tds.IdState).Value, tds.Date, tds.Time);
                         list.Add(tdsQueued);
                         break;
 
@@ -216,8 +212,7 @@ namespace meltetix
 
                     case EN_DATAQUEUE_REQUEST_ACTION.REMOVELASTSTATE:
                         var tdsr = (TransportDetailStateRemoveModel)r.Data;
-                        var state2 = SessionManager.GetStateCode(tdsr.IdState);
-                        tdsQueued = new TransportDetailStateQueueModel(tdsr.IdTransportDetail, state2.Value, tdsr.Date, tdsr.Time);
+                        tdsQueued = new TransportDetailStateQueueModel(tdsr.IdTransportDetail, SessionManager.GetStateCode(tdsr.IdState).Value, tdsr.Date, tdsr.Time);
                         list.Add(tdsQueued);
                         break;
 
@@ -534,7 +529,7 @@ namespace meltetix
                 {
                     foreach (var pict in stateInfo.Pictures)
                     {
-                        var path = MediaServiceManager.Instance.SaveMedia(pict, EN_APP_FOLDER.DOCUMENTS, "MEDIA");
+                        var path = MediaServiceManager.Instance.SaveMedia(pict, EN_APP_FOLDER.DOCUMENTS, MediaServiceManager.LOCAL_MEDIA_SUBFOLDER);
                         var tdmodel = new TransportDetailMediaUploadModel
                         {
                             IdTransportDetail = idTransportDetail,
@@ -555,7 +550,7 @@ namespace meltetix
                 //SIGNPOINTS
                 if (stateInfo?.SignaturePointsArr != null)
                 {
-                    var outPath = await MediaServiceManager.Instance.SaveMedia(stateInfo.SignaturePointsArr, idTransportDetail.ToString() + "_sign.jpg", EN_APP_FOLDER.DOCUMENTS, "MEDIA");
+                    var outPath = await MediaServiceManager.Instance.SaveMedia(stateInfo.SignaturePointsArr, idTransportDetail.ToString() + "_sign.jpg", EN_APP_FOLDER.DOCUMENTS, MediaServiceManager.LOCAL_MEDIA_SUBFOLDER);
                     if (outPath.Event == OutcomeEvents.success)
                     {
                         var tdMediaModel = new TransportDetailMediaUploadModel()
@@ -895,16 +890,14 @@ namespace meltetix
 
                 if (!IsConnected)
                 {
-                    var ns = new MissionException(MissionException.Types.noConnection);
-                    return new Outcome<bool, MissionException>(ns);
+                    return new Outcome<bool, MissionException>(new MissionException(MissionException.Types.noConnection));
                 }
 
                 // Only the data queue blocks the refresh, so the merge never runs against states
                 // the server has not received yet. Pending media and reports do not block it.
                 if (IsDataToSend)
                 {
-                    var ex = new MissionException(MissionException.Types.queuedRequests);
-                    return new Outcome<bool, MissionException>(ex);
+                    return new Outcome<bool, MissionException>(new MissionException(MissionException.Types.queuedRequests));
                 }
 
                 // The window runs from DAYSBACK days before today to DAYSBEFORE days after it:
@@ -915,8 +908,7 @@ namespace meltetix
                 {
                     case OutcomeEvents.success:
                         {
-                            var missionModel = result.Element;
-                            CheckMissionUpdate(missionModel.Missions);
+                            CheckMissionUpdate(result.Element.Missions);
                             return new Outcome<bool, MissionException>(true);
                         }
                     case OutcomeEvents.error:
@@ -1176,7 +1168,7 @@ namespace meltetix
                         }
                         // Stamps the owner, so that CheckUserMissionChanged can drop this mission
                         // when another user signs in.
-                        Mission.IdUser = (int)SessionManager.Instance.UserData.IdUser;
+                        Mission.IdUser = SessionManager.Instance.UserData.IdUser;
                     }
 
                     // nOtherChanged and nTruckChanged are not passed on, so skipped rows or truck
@@ -1769,13 +1761,12 @@ namespace meltetix
         #region MAPPING
         public static MissionViewModel GetMissionViewModel(MissionData missionData)
         {
-            MissionViewModel mission = new MissionViewModel()
+            return new MissionViewModel()
             {
                 Trucks = missionData.Generic.Trucks,
                 Active = GetTransportViewModel(missionData.Active, missionData, true), //trasforma dalla sezione active della mission dell'utente
                 Archived = GetTransportViewModel(missionData.Archived, missionData, false) //trasforma dalla sezione archive della mission dell'utente
             };
-            return mission;
         }
 
         /// <summary>

@@ -135,16 +135,16 @@ namespace meltetix
         /// </summary>
         /// <typeparam name="T"></typeparam>
         /// <returns></returns>
-        T LoadBackup<T>(string var)
+        T LoadBackup<T>(string key)
         {
             // An empty or null key returns the default for T, which is null for the reference
             // types used here.
-            if (string.IsNullOrEmpty(var))
+            if (string.IsNullOrEmpty(key))
                 return default(T);
 
             // Preferences holds the backup as a JSON string; a missing key gives null and so the
             // default of T.
-            string data = Preferences.Get(var, null);
+            string data = Preferences.Get(key, null);
 
             if (data != null)
                 return JsonConvert.DeserializeObject<T>(data);

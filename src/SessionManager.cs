@@ -264,12 +264,12 @@ namespace meltetix
             Settings.EmployeeLastSession = JsonConvert.SerializeObject(em);
         }
 
-        public void SaveSession(StateModelContainer em)
+        public void SaveSession(StateModelContainer states)
         {
-            if (em == null)
+            if (states == null)
                 return;
 
-            Settings.TransportDetailsStatesLastSession = JsonConvert.SerializeObject(em);
+            Settings.TransportDetailsStatesLastSession = JsonConvert.SerializeObject(states);
         }
 
         public bool GetLastSession()
@@ -290,8 +290,7 @@ namespace meltetix
                 // user stays assigned even though false is returned.
                 UserData = new UserModel(lm);
 
-                var em = JsonConvert.DeserializeObject<EmployeeModel>(empData);
-                EmployeeData = em;
+                EmployeeData = JsonConvert.DeserializeObject<EmployeeModel>(empData);
 
                 return true;
             }
