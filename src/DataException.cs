@@ -60,9 +60,9 @@ namespace meltetix
         {
             if (ex is HttpRequestException)
             {
-                InternetConnectionException ex1 = new InternetConnectionException(GenericExceptionErrors.DeviceInternetConnectionErrorMessage);
+                InternetConnectionException internetException = new InternetConnectionException(GenericExceptionErrors.DeviceInternetConnectionErrorMessage);
                 return new Outcome<T, DataException>(new DataException(DataException.Types.nointernet,
-                                                                       GenericExceptionErrors.DeviceInternetConnectionErrorTitle + ex1.Message, ex1));
+                                                                       GenericExceptionErrors.DeviceInternetConnectionErrorTitle + internetException.Message, internetException));
             }
             if (ex is RemoteException remoteException)
             {

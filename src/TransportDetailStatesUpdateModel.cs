@@ -17,7 +17,7 @@ namespace meltetix
             Date = date;
             // Padding never truncates, so a time longer than six characters passes through
             // unchanged.
-            Time = time.ToString().PadLeft(6, '0');
+            Time = time.PadLeft(6, '0');
 
             // The list is stored by reference, so later changes to the caller's list show up in
             // the payload.

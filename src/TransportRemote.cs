@@ -737,8 +737,8 @@ namespace meltetix
             // The status and body are read but not returned, so callers only learn whether the
             // call threw.
             using var response = await client.SendAsync(request, HttpCompletionOption.ResponseContentRead);
-            var t = response.StatusCode;
-            var ot = await response.Content.ReadAsStringAsync();
+            var statusCode = response.StatusCode;
+            var json = await response.Content.ReadAsStringAsync();
         }
 
 

@@ -97,9 +97,9 @@ namespace meltetix
             }
             catch (HttpRequestException)
             {
-                InternetConnectionException ex1 = new InternetConnectionException(GenericExceptionErrors.DeviceInternetConnectionErrorMessage);
+                InternetConnectionException internetException = new InternetConnectionException(GenericExceptionErrors.DeviceInternetConnectionErrorMessage);
                 return new Outcome<LoginModelResponse, LoginException>(new LoginException(LoginException.Types.nointernet,
-                                                                               GenericExceptionErrors.DeviceInternetConnectionErrorTitle + ex1.Message, ex1));
+                                                                               GenericExceptionErrors.DeviceInternetConnectionErrorTitle + internetException.Message, internetException));
             }
             catch (RemoteException ex)
             {
@@ -156,9 +156,9 @@ namespace meltetix
             }
             catch (HttpRequestException)
             {
-                InternetConnectionException ex1 = new InternetConnectionException(GenericExceptionErrors.DeviceInternetConnectionErrorMessage);
+                InternetConnectionException internetException = new InternetConnectionException(GenericExceptionErrors.DeviceInternetConnectionErrorMessage);
                 return new Outcome<EmployeeModel, EmployeeException>(new EmployeeException(EmployeeException.Types.nointernet,
-                                                                               GenericExceptionErrors.DeviceInternetConnectionErrorTitle + ex1.Message, ex1));
+                                                                               GenericExceptionErrors.DeviceInternetConnectionErrorTitle + internetException.Message, internetException));
             }
             catch (RemoteException ex)
             {
@@ -214,9 +214,9 @@ namespace meltetix
             }
             catch (HttpRequestException)
             {
-                InternetConnectionException ex1 = new InternetConnectionException(GenericExceptionErrors.DeviceInternetConnectionErrorMessage);
+                InternetConnectionException internetException = new InternetConnectionException(GenericExceptionErrors.DeviceInternetConnectionErrorMessage);
                 return new Outcome<List<EmployeeModel>, EmployeeException>(new EmployeeException(EmployeeException.Types.nointernet,
-                                                                               GenericExceptionErrors.DeviceInternetConnectionErrorTitle + ex1.Message, ex1));
+                                                                               GenericExceptionErrors.DeviceInternetConnectionErrorTitle + internetException.Message, internetException));
             }
             catch (RemoteException ex)
             {
@@ -272,9 +272,9 @@ namespace meltetix
             }
             catch (HttpRequestException)
             {
-                InternetConnectionException ex1 = new InternetConnectionException(GenericExceptionErrors.DeviceInternetConnectionErrorMessage);
+                InternetConnectionException internetException = new InternetConnectionException(GenericExceptionErrors.DeviceInternetConnectionErrorMessage);
                 return new Outcome<DeviceDataUpdateResponse, EmployeeException>(new EmployeeException(EmployeeException.Types.nointernet,
-                                                                               GenericExceptionErrors.DeviceInternetConnectionErrorTitle + ex1.Message, ex1));
+                                                                               GenericExceptionErrors.DeviceInternetConnectionErrorTitle + internetException.Message, internetException));
             }
             catch (RemoteException ex)
             {

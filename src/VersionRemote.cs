@@ -64,9 +64,9 @@ namespace meltetix
             }
             catch (HttpRequestException)
             {
-                InternetConnectionException ex1 = new InternetConnectionException(GenericExceptionErrors.DeviceInternetConnectionErrorMessage);
+                InternetConnectionException internetException = new InternetConnectionException(GenericExceptionErrors.DeviceInternetConnectionErrorMessage);
                 // The network-failure exception is built without a type, unlike the other cases.
-                return new Outcome<VersionModel, ParameterException>(new ParameterException(GenericExceptionErrors.DeviceInternetConnectionErrorTitle + ex1.Message, ex1));
+                return new Outcome<VersionModel, ParameterException>(new ParameterException(GenericExceptionErrors.DeviceInternetConnectionErrorTitle + internetException.Message, internetException));
             }
             catch (RemoteException ex)
             {

@@ -66,10 +66,9 @@ namespace meltetix
             // A null resolver stops the loaded XML from fetching external entities or DTDs.
             xmlDoc.XmlResolver = null;
 
-            var r = await webRequest.GetResponseAsync();
             string content;
 
-            using (var webResponse = r)
+            using (var webResponse = await webRequest.GetResponseAsync())
             {
                 using (var rd = new StreamReader(webResponse.GetResponseStream()))
                 {
