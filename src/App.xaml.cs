@@ -119,8 +119,7 @@ namespace meltetix
                 Guid? result = await SmartphoneUUID.Instance.GetId();
                 if (result != null)
                 {
-                    Guid idDevice = (Guid)result;
-                    SessionManager.DeviceID = idDevice.ToString();
+                    SessionManager.DeviceID = ((Guid)result).ToString();
                 }
 
                 var outcome = await RemoteDataManager.Instance.VersionDataService.GetVersionData();
@@ -661,8 +660,8 @@ namespace meltetix
         /// </summary>
         async void Notifications_Clicked(System.Object sender, System.EventArgs e)
         {
-            NotificationsPage graph = new NotificationsPage();
-            await MainPage.Navigation.PushSingleAsync(graph);
+            NotificationsPage page = new NotificationsPage();
+            await MainPage.Navigation.PushSingleAsync(page);
         }
 
         void MenuButton_Clicked(System.Object sender, System.EventArgs e)

@@ -10,11 +10,11 @@ namespace meltetix
             return x.IdTruck == y.IdTruck;
         }
 
-        public int GetHashCode(TruckModel codeh)
+        public int GetHashCode(TruckModel truck)
         {
             // The hash uses the same IdTruck field as Equals, which keeps hashed lookups
             // consistent.
-            return codeh.IdTruck.GetHashCode();
+            return truck.IdTruck.GetHashCode();
         }
     }
 }

@@ -33,11 +33,11 @@ namespace meltetix
                 await DevicePermissions.Check();
 
             }
-            catch (Exception eee)
+            catch (Exception ex)
             {
                 // Any failure here is only logged, so the page still shows without device data or
                 // bell state.
-                App.TrackError(eee, "OnAppearing");
+                App.TrackError(ex, "OnAppearing");
             }
         }
     }

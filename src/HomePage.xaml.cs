@@ -138,7 +138,7 @@ namespace meltetix
 				
 				// Subscribes only after the first load has finished, so a RELOAD sent during that
 				// load is not handled.
-				MessagingCenter.Subscribe<string>(this, "RELOAD", (Reload) =>
+				MessagingCenter.Subscribe<string>(this, "RELOAD", (sender) =>
 				{
 					try
 					{

@@ -354,21 +354,21 @@ namespace meltetix
                 {
                     // Projected end is now plus the remaining time; for example 14:00 plus 2h 30m
                     // gives 16:30.
-                    DateTime remainingTime = DateTime.Now.Add(DataHandlerManager.Instance.ActiveRemaining.Value);
+                    DateTime projectedEnd = DateTime.Now.Add(DataHandlerManager.Instance.ActiveRemaining.Value);
 
                     DateTime? endtime = DataHandlerManager.Instance.ActiveEnd;
 
                     
                     // Black only when the projected end falls on or before the planned end; red
                     // when it is later or when there is no planned end.
-                    TimeColor = endtime != null && remainingTime <= endtime ? Color.Black : Color.Red;
+                    TimeColor = endtime != null && projectedEnd <= endtime ? Color.Black : Color.Red;
 
                     // Whole hours, days included: a remaining time of 26 hours shows as "26h".
                     RemainingTime = string.Format("{0}h {1}m ", (int)DataHandlerManager.Instance.ActiveRemaining.Value.TotalHours, DataHandlerManager.Instance.ActiveRemaining.Value.Minutes);
 
                     // Only the day of year is compared, so the same day in another year still
                     // shows the time alone.
-                    string endDateStr = remainingTime.DayOfYear == DateTime.Today.DayOfYear ? remainingTime.ToString("HH:mm") : remainingTime.ToString("dd/MM/yy HH:mm");
+                    string endDateStr = projectedEnd.DayOfYear == DateTime.Today.DayOfYear ? projectedEnd.ToString("HH:mm") : projectedEnd.ToString("dd/MM/yy HH:mm");
 
                     string endDateStrCalc = "";
 

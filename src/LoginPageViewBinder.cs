@@ -25,9 +25,9 @@ namespace meltetix
         public LoginPageViewBinder(LoginPage currentPage)
         {
             _currentPage = currentPage;
-            var temp = new LoginPresenter(this);
-            _presenter = temp;
-            _dataPresenter = temp;
+            var presenter = new LoginPresenter(this);
+            _presenter = presenter;
+            _dataPresenter = presenter;
             LoginCommand = new Command(ExecuteLogin);
             BackCommand = new Command(GoBack);
             SettingsCommand = new Command(GoSettings);

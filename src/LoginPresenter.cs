@@ -49,9 +49,9 @@ namespace meltetix
         /// </summary>
         public async void ActionLoginStarted(bool biometric)
         {
-            bool? b = await App.CheckIfAppIsUpdated();
+            bool? updated = await App.CheckIfAppIsUpdated();
 
-            if (b != null && !b.Value)
+            if (updated != null && !updated.Value)
             {
                 // The "updatemandatory" name is matched by the router to show this message text.
                 ActionLoginEndedWithError(new LoginException(LoginException.Types.generic, "L'app deve essere aggiornata per continuare", "updatemandatory"),

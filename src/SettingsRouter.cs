@@ -21,7 +21,7 @@ namespace meltetix
         {
             // The user must confirm; the text warns that deleted data cannot be recovered without
             // an internet connection. True means "Cancella", false means "Indietro".
-            return await ((Xamarin.Forms.Page)_view.CurrentPage).DisplayAlert("Attenzione", "Verranno cancellati tutti i dati, se non è presente una connessione ad internet non sarà possibile recuperarli nuovamente. Procedere?", "Cancella", "Indietro");
+            return await _view.CurrentPage.DisplayAlert("Attenzione", "Verranno cancellati tutti i dati, se non è presente una connessione ad internet non sarà possibile recuperarli nuovamente. Procedere?", "Cancella", "Indietro");
         }
     }
 }
