@@ -138,7 +138,7 @@ namespace meltetix
         /// Async void, so callers cannot know when the write finishes or whether it failed.
         /// </summary>
         public async void SaveSignature(Stream stream, string filename) {
-            await (MediaServiceManager.Instance.SaveMedia(stream, filename, EN_APP_FOLDER.DOCUMENTS, "MEDIA"));
+            await (MediaServiceManager.Instance.SaveMedia(stream, filename, EN_APP_FOLDER.DOCUMENTS, MediaServiceManager.LOCAL_MEDIA_SUBFOLDER));
         }
     }
 }

@@ -65,30 +65,29 @@ namespace meltetix
         }
 
         public async void OpenNote(string note) {
-            var popupMap = new PopupDetailState(note);
+            var popup = new PopupDetailState(note);
             // The handler is attached before the popup is pushed so that no callback is missed.
             // The note is read from the sender popup.
-            popupMap.CallbackEvent += (s, args) =>
+            popup.CallbackEvent += (s, args) =>
             {
-                var output = ((PopupDetailState)s).Note;
-                _presenter.ActionShowInfo(output);
+                _presenter.ActionShowInfo(((PopupDetailState)s).Note);
             };
 
-            await this._view.CurrentPage.Navigation.PushPopupAsync(popupMap);
+            await this._view.CurrentPage.Navigation.PushPopupAsync(popup);
         }
 
         public async void OpenSignature(IEnumerable<IEnumerable<Xamarin.Forms.Point>> savedStrokes) {
-            var popupMap = new PopupDetailState(savedStrokes);
+            var popup = new PopupDetailState(savedStrokes);
             // Passes both the rendered stream and the raw strokes, so a later edit can start from
             // the saved strokes.
-            popupMap.CallbackEvent += (s, args) =>
+            popup.CallbackEvent += (s, args) =>
             {
                 var signatureStream = ((PopupDetailState)s).SignatureStream;
                 var strokes = ((PopupDetailState)s).Strokes;
                 _presenter.ActionShowInfo(signatureStream, strokes);
             };
 
-            await this._view.CurrentPage.Navigation.PushPopupAsync(popupMap);
+            await this._view.CurrentPage.Navigation.PushPopupAsync(popup);
 
         }
 

@@ -22,14 +22,13 @@ namespace meltetix
             _presenter = presenter;
             // Repeats every 300 seconds; the outer callback returns true so the timer keeps
             // running.
-            Device.StartTimer(TimeSpan.FromSeconds(300), () =>
+            Device.StartTimer(TimeSpan.FromSeconds(App.REFRESH_LIST_SEC), () =>
             {
                 GetCurrentPosition().ContinueWith(t =>
                 {
                     // Reading the result rethrows if the position lookup failed, and the
                     // continuation then ends without loading missions.
-                    Position? position = t.Result;
-                    LoadMission(position);
+                    LoadMission(t.Result);
                     return true;
                 });
                 
@@ -93,11 +92,10 @@ namespace meltetix
                         {
                             for (int i = 0; i < active.Count; i++)
                             {
-                                var current = active[i];
                                 // The plate is shown on the first row and wherever the truck or
                                 // trailer differs from the row above, so a run of rows with the
                                 // same vehicles shows it once.
-                                current.ShowTruckPlate = (i == 0 || active[i].IDDrivingTruck != active[i-1].IDDrivingTruck
+                                active[i].ShowTruckPlate = (i == 0 || active[i].IDDrivingTruck != active[i-1].IDDrivingTruck
                                                       || active[i].IDTrailerTruck != active[i-1].IDTrailerTruck);
                             }
 

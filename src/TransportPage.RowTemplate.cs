@@ -413,11 +413,10 @@ namespace meltetix
                 rootLayout.Children.Add(dateHeader);
                 rootLayout.Children.Add(cardFrame);
 
-                var cell = new ViewCell
+                return new ViewCell
                 {
                     View = rootLayout
                 };
-                return cell;
             }
 
             private static Frame CreatePlateFrame(Color backgroundColor, string platePath)

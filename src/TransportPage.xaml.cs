@@ -108,7 +108,7 @@ namespace meltetix
             // null list never sets the flag. The flag is set only here, never cleared.
             if (_viewBinder.MissionDetails != null &&
                 _viewBinder.MissionDetails.Count > 0 &&
-                (object)item == (object)_viewBinder.MissionDetails[_viewBinder.MissionDetails.Count - 1])
+                item == _viewBinder.MissionDetails[_viewBinder.MissionDetails.Count - 1])
             {
                 _viewBinder.IsListScrolledToEnd = true;
             }

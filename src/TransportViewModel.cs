@@ -250,7 +250,7 @@ namespace meltetix
         /// When the current state was set; null without a state date.
         /// </summary>
         [JsonIgnore]
-        public DateTime? StateDateTime => string.IsNullOrEmpty(StateDate) ? null : (DateTime?)StateDate.FormatDateTime(StateTime);
+        public DateTime? StateDateTime => string.IsNullOrEmpty(StateDate) ? null : StateDate.FormatDateTime(StateTime);
 
         /// <summary>
         /// Time of the current state, "HH:mm"; empty without one.
