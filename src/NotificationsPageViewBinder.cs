@@ -143,8 +143,7 @@ namespace meltetix
                     // Messages whose key parses as an integer are left out of the list.
                     if(!int.TryParse(msg.Key, out int notnm))
                     {
-                        ListViewModel view = new ListViewModel (cnt.Date, cnt.Guid, msg);
-                        source.Add(view);
+                        source.Add(new ListViewModel (cnt.Date, cnt.Guid, msg));
                     }
                     
                 }

@@ -32,7 +32,7 @@ namespace meltetix
         /// </summary>
         public void RemoveNotificationSuccess(PushNotificationList notifications)
         {
-            _view.UpdateView(notifications, (MissionViewModel)null);
+            _view.UpdateView(notifications, null);
         }
 
         public void GoBack()

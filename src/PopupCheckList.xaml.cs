@@ -174,10 +174,9 @@ namespace meltetix
 
                 if (output.Event == OutcomeEvents.success)
                 {
-                    var list = output.Element;
                     // A null Element gives a null CheckList, which is handled like an empty one
                     // below.
-                    CheckList = list?.Select(c => new CheckViewModel { IDCheck = c.IDCheck, Description = c.Description }).ToList();
+                    CheckList = output.Element?.Select(c => new CheckViewModel { IDCheck = c.IDCheck, Description = c.Description }).ToList();
                     if (CheckList == null || CheckList.Count == 0)
                     {
                         Message = "Lista vuota";

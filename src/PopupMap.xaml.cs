@@ -73,8 +73,7 @@ namespace meltetix
             // unchanged.
             if (Lat.HasValue && Lon.HasValue)
             {
-                var dist = await GeoUtility.CalculateDistanceFromMe(new Position(Lat.Value, Lon.Value));
-                Distance = dist;
+                Distance = await GeoUtility.CalculateDistanceFromMe(new Position(Lat.Value, Lon.Value));
             }
         }
 

@@ -514,9 +514,9 @@ namespace meltetix
         {
             if(ChangeStateInfo != null && ChangeStateInfo.IsFull() && !TransportDetail.IsCloseState)
             {
-                var resultRemoveImg = await _currentPage.DisplayAlert("Attenzione", "Tornando indietro, i dettagli dell'esito verrano persi. Continuare?", "Sì", "Annulla");
+                var confirmed = await _currentPage.DisplayAlert("Attenzione", "Tornando indietro, i dettagli dell'esito verrano persi. Continuare?", "Sì", "Annulla");
                 
-                if (!resultRemoveImg)
+                if (!confirmed)
                 {
                     return;
                 }

@@ -46,20 +46,20 @@ namespace meltetix
                 // trailer exists. The HasValue check stops null trailers on both sides from
                 // matching.
                 NJobsToDo = active.Count(a => a.IDDrivingTruck == IDDrivingTruck || (IDTrailerTruck.HasValue && a.IDTrailerTruck == IDTrailerTruck));
-                var l1 = active
+                var activeEmployeeIds = active
                     .Where(a => a.IDDrivingTruck == IDDrivingTruck && a.IdEmployee!=null)
                     .Select(t => t.IdEmployee.Value)
                     .ToList();
-                if (l1 != null) IDEmplyees.AddRange(l1);
+                if (activeEmployeeIds != null) IDEmplyees.AddRange(activeEmployeeIds);
             }
             if (archived != null)
             {
                 NJobsDone = archived.Count(a => a.IDDrivingTruck == IDDrivingTruck || (IDTrailerTruck.HasValue && a.IDTrailerTruck == IDTrailerTruck));
-                var l2 = archived
+                var archivedEmployeeIds = archived
                     .Where(a => a.IDDrivingTruck == IDDrivingTruck && a.IdEmployee != null)
                     .Select(t => t.IdEmployee.Value)
                     .ToList();
-                if (l2 != null) IDEmplyees.AddRange(l2);
+                if (archivedEmployeeIds != null) IDEmplyees.AddRange(archivedEmployeeIds);
             }
 
             // An employee found on several jobs is listed once.
