@@ -149,9 +149,9 @@ namespace meltetix.Host
             switch (item.Element)
             {
                 case Button button:
-                    ((IButtonController)button).SendPressed();
-                    ((IButtonController)button).SendReleased();
-                    ((IButtonController)button).SendClicked();
+                    button.SendPressed();
+                    button.SendReleased();
+                    button.SendClicked();
                     return null;
                 case ImageButton imageButton:
                     imageButton.SendPressed();

@@ -40,8 +40,7 @@ namespace meltetix.Tests
         /// <summary>Runs a host command and returns the screen after it.</summary>
         protected ScreenSnapshot Run(string command)
         {
-            var screen = Commands.Run(command);
-            return screen;
+            return Commands.Run(command);
         }
 
         /// <summary>Taps the first item whose text holds the given text.</summary>
